@@ -1,5 +1,3 @@
-using RABProApp.Data;
-using RABProApp.Helpers;
 using RABProApp.Models;
 using System.ComponentModel;
 using System.Drawing;
