@@ -398,9 +398,8 @@ namespace RABProApp.Services
 
                 column.Item().Element(c => ComposeTabelBoq(c, data));
 
-                // The BOQ prints only the caller's TotalPekerjaan, without profit, contingency or
-                // tax.
-                column.Item().AlignRight().PaddingTop(8).Text("TOTAL NILAI BOQ : Rp " + data.TotalPekerjaan.ToString("N0")).Bold().FontSize(11);
+                // REKAP
+                column.Item().PaddingTop(8).Element(c => ComposeRekap(c, data));
 
                 // TANDA TANGAN
                 column.Item().PaddingTop(30).Element(c => ComposeTandaTangan(c, data));

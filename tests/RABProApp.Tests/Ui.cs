@@ -64,6 +64,13 @@ namespace RABProApp.Tests
         public static string TextOf(Form form) =>
             form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) as string ?? form.Text;
 
+        /// <summary>Answers Mono's file dialog: the path as file name, then Save or Open.</summary>
+        public static Action<Form> ChooseFile(string path) => f =>
+        {
+            All(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            All(f).OfType<Button>().First(b => b.Visible && (b.Text == "Save" || b.Text == "Open")).PerformClick();
+        };
+
         /// <summary>Presses a MessageBox button ("OK", "Yes", "No").</summary>
         public static Action<Form> Press(string button) => f =>
             All(f).OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
