@@ -75,9 +75,9 @@ namespace RABProApp.Forms
 
                 Controls.Add(new Label { Text = col.ColumnName, Location = new Point(20, y), AutoSize = true, Font = new Font("Segoe UI", 9f, FontStyle.Bold), ForeColor = Color.FromArgb(203, 213, 225) });
                 var txt = new TextBox { Location = new Point(190, y - 3), Width = 300, BackColor = Color.FromArgb(51, 65, 85), ForeColor = Color.White, BorderStyle = BorderStyle.FixedSingle };
-                // Kode Proyek is shown but can't be edited, and its text is still written back on
-                // save.
-                if (col.ColumnName == "Kode Proyek") { txt.ReadOnly = true; txt.BackColor = Color.FromArgb(71, 85, 105); }
+                // When editing, Kode Proyek is shown but can't be edited, and its text is still
+                // written back on save. A new row takes the code typed in.
+                if (col.ColumnName == "Kode Proyek" && _existingRow != null) { txt.ReadOnly = true; txt.BackColor = Color.FromArgb(71, 85, 105); }
 
                 // Null cells stay blank instead of showing text.
                 if (_existingRow != null && _existingRow.Table.Columns.Contains(col.ColumnName) && _existingRow[col.ColumnName] != DBNull.Value)

@@ -335,10 +335,12 @@ public partial class MainForm : Form
 
         // Rows are removed from the highest index down, so each removal leaves the indexes still
         // queued unchanged. Removing in ascending order would shift later rows up and delete the
-        // wrong rows or run past the end.
+        // wrong rows or run past the end. The bound DataRow is removed from its table (under Mono
+        // the grid's own RemoveAt drops only the grid row and leaves the data).
         foreach (int rowIndex in rowIndexes.OrderByDescending(i => i))
         {
-            dgvMaster.Rows.RemoveAt(rowIndex);
+            DataRow row = ((DataRowView)dgvMaster.Rows[rowIndex].DataBoundItem).Row;
+            row.Table.Rows.Remove(row);
         }
 
         SaveDataToDisk();

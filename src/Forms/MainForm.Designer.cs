@@ -335,6 +335,7 @@ public partial class MainForm : Form
         panelDashboard.Controls.Add(panelDashRABDivisi);
         panelDashboard.Controls.Add(panelDashRecentProject);
         panelDashboard.Controls.Add(panelDashInfo);
+        panelDashboard.Controls.Add(cardAlat);
         panelDashboard.Controls.Add(cardUpah);
         panelDashboard.Controls.Add(cardMaterial);
         panelDashboard.Controls.Add(cardBOQ);
@@ -356,9 +357,9 @@ public partial class MainForm : Form
                 contentWidth = 500;
 
             // ====================================================
-            // BARIS ATAS: 5 CARD UTAMA
+            // BARIS ATAS: 6 CARD UTAMA
             // ====================================================
-            int cardCount = 5;
+            int cardCount = 6;
             int cardW = (contentWidth - gap * (cardCount - 1)) / cardCount;
             int cardH = 120;
             int row1Top = 105;
@@ -387,6 +388,11 @@ public partial class MainForm : Form
             cardUpah.Top = row1Top;
             cardUpah.Width = cardW;
             cardUpah.Height = cardH;
+
+            cardAlat.Left = pad + (cardW + gap) * 5;
+            cardAlat.Top = row1Top;
+            cardAlat.Width = cardW;
+            cardAlat.Height = cardH;
 
             // ====================================================
             // BARIS TENGAH: RAB PER DIVISI DAN PROYEK TERBARU

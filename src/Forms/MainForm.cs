@@ -279,10 +279,12 @@ namespace RABProApp.Forms
             if (string.IsNullOrWhiteSpace(normLokasi))
                 return null;
 
-            // Candidates are only active kabupaten/kota rows with a non-empty normalized name,
-            // ordered longest first. When one name contains another, the more specific one wins.
-            // For example, "jl merdeka bandung barat" contains both "bandung barat" and "bandung",
-            // and the longer name is tried first.
+            // Candidates are only active kabupaten/kota rows with a non-empty normalized name. A
+            // name equal to the location comes first, then longer names. When one name contains
+            // another, the more specific one wins. For example, "jl merdeka bandung barat"
+            // contains both "bandung barat" and "bandung", and the longer name is tried first.
+            // "Kota Bandung" and "Kabupaten Bandung" both normalize to "bandung"; the one whose
+            // full name is written in the location comes first.
             var candidates = dtRegions.AsEnumerable()
                 .Where(r =>
                     r["Level"]?.ToString() == "KABUPATEN_KOTA" &&
@@ -294,12 +296,14 @@ namespace RABProApp.Forms
                     Nama = NormalisasiNamaWilayah(r["Name"]?.ToString() ?? "")
                 })
                 .Where(x => !string.IsNullOrWhiteSpace(x.Nama))
-                .OrderByDescending(x => x.Nama.Length);
+                .OrderByDescending(x => x.Nama == normLokasi)
+                .ThenByDescending(x => x.Nama.Length)
+                .ThenByDescending(x => lokasi.ToLowerInvariant().Contains(x.Row["Name"]?.ToString()?.ToLowerInvariant() ?? ""));
 
             foreach (var item in candidates)
             {
                 // Matching runs both ways: the location may contain a region name, or a short
-                // location may be part of one. Among names of equal length, the earlier row in the
+                // location may be part of one. Among names still tied, the earlier row in the
                 // table wins.
                 if (normLokasi.Equals(item.Nama, StringComparison.OrdinalIgnoreCase) ||
                     normLokasi.Contains(item.Nama, StringComparison.OrdinalIgnoreCase) ||
