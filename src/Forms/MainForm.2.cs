@@ -160,53 +160,20 @@ public partial class MainForm : Form
                     }
                 }
 
+                // A row with the same code and region is overwritten with the file's values.
                 if (existingRow != null)
                 {
-                    bool isContentSame = true;
-
-                    // The scan starts at column 1 because the code already matched.
-                    for (int c = 1; c < headers.Length; c++)
+                    for (int c = 0; c < headers.Length; c++)
                     {
-                        string currentVal = existingRow[headers[c]]?.ToString()?.Trim() ?? "";
-                        string newVal = incoming[c];
-
-                        if (dt.Columns[headers[c]].DataType == typeof(decimal))
-                        {
-                            // A value that fails to parse becomes 0, so a blank cell and "0"
-                            // compare as equal here.
-                            decimal.TryParse(currentVal, out decimal d1);
-                            decimal.TryParse(newVal, out decimal d2);
-
-                            if (d1 != d2)
-                            {
-                                isContentSame = false;
-                                break;
-                            }
-                        }
-                        else
-                        {
-                            if (!string.Equals(currentVal, newVal, StringComparison.OrdinalIgnoreCase))
-                            {
-                                isContentSame = false;
-                                break;
-                            }
-                        }
+                        // The strings converted here already passed the decimal check above,
+                        // so the conversion uses the same parse rules.
+                        existingRow[headers[c]] = dt.Columns[headers[c]].DataType == typeof(decimal)
+                            ? Convert.ToDecimal(incoming[c])
+                            : incoming[c];
                     }
 
-                    if (isContentSame)
-                    {
-                        for (int c = 0; c < headers.Length; c++)
-                        {
-                            // The strings converted here already passed the decimal check above,
-                            // so the conversion uses the same parse rules.
-                            existingRow[headers[c]] = dt.Columns[headers[c]].DataType == typeof(decimal)
-                                ? Convert.ToDecimal(incoming[c])
-                                : incoming[c];
-                        }
-
-                        updated++;
-                        continue;
-                    }
+                    updated++;
+                    continue;
                 }
 
                 DataRow row2 = dt.NewRow();
@@ -229,7 +196,7 @@ public partial class MainForm : Form
             RefreshDashboard();
 
             MessageBox.Show(
-                $"Upload selesai.\n\n{added} data baru ditambahkan.\n{updated} data diperbarui (lokasi & isi sama).",
+                $"Upload selesai.\n\n{added} data baru ditambahkan.\n{updated} data diperbarui (kode & lokasi sama).",
                 "Upload Excel",
                 MessageBoxButtons.OK,
                 MessageBoxIcon.Information);
