@@ -247,6 +247,7 @@ namespace RABProApp.Forms
             Controls.Add(btnCancel);
 
             cmbProvinsi.SelectedIndexChanged += (s, e) => LoadKabupaten();
+            cmbKabupaten.SelectedIndexChanged += (s, e) => ApplyTemplate();
         }
 
         private TextBox Box(int x, int y, int w) => new TextBox { Left = x, Top = y, Width = w, BackColor = Color.FromArgb(30, 41, 59), ForeColor = Color.White };

@@ -70,6 +70,7 @@ namespace RABProApp.Forms
             // empty.
             foreach (var r in _dtRegions?.AsEnumerable().Where(r => r["Level"]?.ToString() == "PROVINSI" && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString()) ?? Enumerable.Empty<DataRow>()) cmbProvinsi.Items.Add(r);
             cmbProvinsi.SelectedIndexChanged += (s, e) => LoadKab();
+            cmbKabupatenKota.SelectedIndexChanged += (s, e) => LoadComponents();
             
             var grpKomponen = new GroupBox { Text = "Tambah Komponen AHS (Material / Upah / Alat)", Left = 20, Top = 75, Width = 800, Height = 82, ForeColor = Color.FromArgb(148, 163, 184) };
             cmbKategori = Cb(15, 42, 110); cmbKategori.Items.AddRange(new object[] { "Material", "Upah", "Peralatan" });
@@ -108,10 +109,8 @@ namespace RABProApp.Forms
             // Only active kabupaten whose ParentId equals the selected province Id are listed.
             // Rows with a null ParentId are excluded.
             foreach (var r in _dtRegions.AsEnumerable().Where(r => r["Level"]?.ToString() == "KABUPATEN_KOTA" && r["ParentId"] != DBNull.Value && Convert.ToInt32(r["ParentId"]) == id && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString())) cmbKabupatenKota.Items.Add(r);
-            if (cmbKabupatenKota.Items.Count > 0) cmbKabupatenKota.SelectedIndex = 0;
-            // The kabupaten combo has no change handler, so components are reloaded here after the
-            // first kabupaten is auto-selected.
-            LoadComponents();
+            // Selecting the first kabupaten reloads the components through its change handler.
+            if (cmbKabupatenKota.Items.Count > 0) cmbKabupatenKota.SelectedIndex = 0; else LoadComponents();
         }
 
         /// <summary>

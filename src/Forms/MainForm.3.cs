@@ -273,25 +273,14 @@ namespace RABProApp.Forms
 
                     string koefisienRaw = ws.Cell(r, 9).GetString().Trim();
 
-                    // Indonesian format is tried first, so a comma decimal such as "0,043" reads
-                    // as 0.043. The invariant parse below only runs when the id-ID parse rejects
-                    // the text.
+                    // A comma is read as a decimal point, as FormAnalisaModal does, so "0,043" and
+                    // "0.043" (a number cell read under an English culture) both give 0.043.
                     bool parsed = decimal.TryParse(
-                        koefisienRaw,
+                        koefisienRaw.Replace(',', '.'),
                         System.Globalization.NumberStyles.Number,
-                        new System.Globalization.CultureInfo("id-ID"),
+                        System.Globalization.CultureInfo.InvariantCulture,
                         out decimal koefisienValue
                     );
-
-                    if (!parsed)
-                    {
-                        parsed = decimal.TryParse(
-                            koefisienRaw,
-                            System.Globalization.NumberStyles.Number,
-                            System.Globalization.CultureInfo.InvariantCulture,
-                            out koefisienValue
-                        );
-                    }
 
                     if (!parsed || koefisienValue <= 0)
                     {
@@ -330,6 +319,7 @@ namespace RABProApp.Forms
 
                 int imported = 0;
                 int updated = 0;
+                var priced = new List<(string kode, string item, string satuan, string divisi, string prov, string kab, string komponen, decimal biaya)>();
 
                 foreach (var ahsGroup in rowsByAHS.Values)
                 {
@@ -380,9 +370,8 @@ namespace RABProApp.Forms
                             out decimal koef
                         );
 
-                        // -1 means no usable price. A price of 0 is accepted. A throw here leaves
-                        // the loop before SaveDataToDisk, but groups handled earlier have already
-                        // been written into dt.
+                        // -1 means no usable price. A price of 0 is accepted. A throw here comes
+                        // before any group is written into dt, so the table stays unchanged.
                         decimal harga = CariHargaKomponenAHS(kategori, namaKomponen, prov, kab);
 
                         if (harga < 0)
@@ -397,6 +386,11 @@ namespace RABProApp.Forms
                         komponenList.Add($"{namaKomponen} ({koef.ToString(System.Globalization.CultureInfo.InvariantCulture)})");
                     }
 
+                    priced.Add((kode, item, satuan, divisi, prov, kab, string.Join(" + ", komponenList), biaya));
+                }
+
+                foreach (var (kode, item, satuan, divisi, prov, kab, komponen, biaya) in priced)
+                {
                     // Matches on the same trimmed, case-insensitive key as the grouping, so an
                     // existing analysis for that code and region is overwritten rather than
                     // duplicated.
@@ -414,7 +408,7 @@ namespace RABProApp.Forms
                     targetRow["Divisi"] = divisi;
                     // Produces text like "Bata Merah (70) + Pasir (0.043)", with coefficients in
                     // invariant format.
-                    targetRow["Koefisien / Komponen"] = string.Join(" + ", komponenList);
+                    targetRow["Koefisien / Komponen"] = komponen;
                     targetRow["Biaya Satuan AHS (Rp)"] = biaya;
                     targetRow["Provinsi"] = prov;
                     targetRow["Kabupaten/Kota"] = kab;
