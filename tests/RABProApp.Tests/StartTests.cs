@@ -22,6 +22,11 @@ namespace RABProApp.Tests
 
                 using var main = Ui.StartMain();
                 Assert.Contains(Ui.All(main).OfType<Button>(), b => b.Text == $"🔑 Trial: {status.DaysLeft} hari - Aktivasi");
+                using (var modals = new Modals())
+                {
+                    Ui.Click(main, "Trial:");
+                    Assert.StartsWith("Registrasi", modals.Texts.Single());
+                }
             });
         }
 
@@ -34,14 +39,17 @@ namespace RABProApp.Tests
                 registration.Show();
                 Assert.Equal(LicenseHelper.GetHardwareID(), Ui.Get<TextBox>(registration, "txtHardwareID").Text);
 
-                using var modals = new Modals(Ui.Press("OK"), Ui.Press("OK"));
+                using var modals = new Modals(Ui.Press("OK"), Ui.Press("OK"), Ui.Press("OK"));
+                Ui.Click(registration, "Salin HWID");
+                Assert.Equal(LicenseHelper.GetHardwareID(), Clipboard.GetText());
                 Ui.Get<TextBox>(registration, "txtLicenseKey").Text = "ABCD-1234-EFGH-5678-IJKL";
                 Ui.Click(registration, "Aktivasi");
                 Ui.Get<TextBox>(registration, "txtCompanyName").Text = "PT Contoh Bangun";
                 Ui.Click(registration, "Aktivasi");
 
-                Assert.Contains("wajib diisi", modals.Texts[0]);
-                Assert.Contains("tidak valid", modals.Texts[1]);
+                Assert.Contains("disalin", modals.Texts[0]);
+                Assert.Contains("wajib diisi", modals.Texts[1]);
+                Assert.Contains("tidak valid", modals.Texts[2]);
                 Assert.False(LicenseHelper.IsLicenseActivated());
                 Assert.NotEqual(DialogResult.OK, registration.DialogResult);
             });
