@@ -211,6 +211,11 @@ namespace RABProApp.Forms
                     if (!decimal.TryParse(val, out var num)) { MessageBox.Show($"{col.ColumnName} harus berupa angka."); return; }
                     ResultRow[kvp.Key] = num;
                 }
+                else if (col.DataType == typeof(int))
+                {
+                    if (!int.TryParse(val, out var whole)) { MessageBox.Show($"{col.ColumnName} harus berupa angka."); return; }
+                    ResultRow[kvp.Key] = whole;
+                }
                 else
                 {
                     ResultRow[kvp.Key] = val;

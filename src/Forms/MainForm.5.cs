@@ -569,6 +569,7 @@ namespace RABProApp.Forms
             _persenProfit = profit;
             _persenContingency = contingency;
             _persenPPN = ppn;
+            BuatParameterBOQ();
 
             // PPN shows as 0 when VAT is turned off, though the entered rate is still stored.
             MessageBox.Show(

@@ -153,7 +153,7 @@ private void ExportBOQToExcel()
             return;
         }
 
-        DataTable data = _moduleTables["BOQ"];
+        DataTable data = FilterDataProyekAktif(_moduleTables["BOQ"]);
 
         if (data == null || data.Rows.Count == 0)
         {
@@ -193,8 +193,8 @@ private void ExportBOQToExcel()
 
                 if (dtProyek != null && dtProyek.Rows.Count > 0)
                 {
-                    // Project details come from the first PROYEK row, whichever project is active.
-                    DataRow proyekAktif = dtProyek.Rows[0];
+                    // Project details come from the active project's row, or the first row when none matches.
+                    DataRow proyekAktif = AmbilProyekAktif() ?? dtProyek.Rows[0];
 
                     if (dtProyek.Columns.Contains("Kode Proyek"))
                         kodeProyek = proyekAktif["Kode Proyek"]?.ToString();
