@@ -14,12 +14,6 @@ namespace RABProApp
         public const string DefaultAdminUsername = "admin";
         public const string DefaultAdminPassword = "admin123";
 
-        /// <summary>Creates the table if needed and seeds the default Admin into an empty table.</summary>
-        public static void EnsureTable()
-        {
-            using var conn = Open();
-        }
-
         /// <summary>Returns the user's role, or null for an unknown user or a wrong password.</summary>
         public static string? Authenticate(string username, string password)
         {
@@ -46,19 +40,12 @@ namespace RABProApp
             return table;
         }
 
-        /// <summary>
-        /// Adds a user; returns false when the name is already taken (ignoring case). An empty name
-        /// or password, or a role other than Admin/User, throws ArgumentException.
-        /// </summary>
+        /// <summary>Adds a user; returns false when the name is already taken (ignoring case).</summary>
         public static bool Add(string username, string password, string role)
         {
-            username = (username ?? "").Trim();
-            if (username.Length == 0) throw new ArgumentException("Username kosong.", nameof(username));
-            if (string.IsNullOrEmpty(password)) throw new ArgumentException("Password kosong.", nameof(password));
-            if (role != "Admin" && role != "User") throw new ArgumentException("Role harus Admin atau User.", nameof(role));
             using var conn = Open();
             using var cmd = new SqliteCommand("INSERT OR IGNORE INTO Users (Username, PasswordHash, Role) VALUES (@u, @h, @r);", conn);
-            cmd.Parameters.AddWithValue("@u", username);
+            cmd.Parameters.AddWithValue("@u", username.Trim());
             cmd.Parameters.AddWithValue("@h", UserSession.Hash(password));
             cmd.Parameters.AddWithValue("@r", role);
             return cmd.ExecuteNonQuery() == 1;

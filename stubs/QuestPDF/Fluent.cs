@@ -142,7 +142,6 @@ public static class ContainerExtensions
     public static IContainer Width(this IContainer c, float value) => Reuse<SizeElement>(c).With(s => s.FixedWidth = value);
     public static IContainer Height(this IContainer c, float value) => Reuse<SizeElement>(c).With(s => s.FixedHeight = value);
 
-    public static IContainer AlignLeft(this IContainer c) => Reuse<AlignElement>(c).With(a => a.Horizontal = 0);
     public static IContainer AlignCenter(this IContainer c) => Reuse<AlignElement>(c).With(a => a.Horizontal = 0.5f);
     public static IContainer AlignRight(this IContainer c) => Reuse<AlignElement>(c).With(a => a.Horizontal = 1);
     public static IContainer AlignMiddle(this IContainer c) => Reuse<AlignElement>(c).With(a => a.Vertical = 0.5f);

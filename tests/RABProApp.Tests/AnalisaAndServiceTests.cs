@@ -20,7 +20,7 @@ namespace RABProApp.Tests
         private static MainForm Start()
         {
             var main = Ui.StartMain();
-            var t = Ui.Get<Dictionary<string, DataTable>>(main, "_moduleTables");
+            var t = Ui.Tables(main);
             foreach (var (table, name, price, kab) in new[] { ("MATERIAL", "Semen 50 Kg", 60000m, "Badung"), ("MATERIAL", "Semen 50 Kg", 65000m, "Bangli"),
                 ("MATERIAL", "Pasir", 250000m, "Badung"), ("UPAH", "Pekerja Ahli", 120000m, "Badung"), ("UPAH", "Pekerja Ahli", 110000m, "Bangli"), ("UPAH", "Tukang Batu", 150000m, "Badung") })
                 t[table].Rows.Add("K-" + name, name, "unit", price, "Bali", "Kabupaten " + kab);
@@ -28,7 +28,7 @@ namespace RABProApp.Tests
             return main;
         }
 
-        private static DataRow[] Analisa(MainForm main) => Ui.Get<Dictionary<string, DataTable>>(main, "_moduleTables")["ANALISA"].Rows.Cast<DataRow>().ToArray();
+        private static DataRow[] Analisa(MainForm main) => Ui.Tables(main)["ANALISA"].Rows.Cast<DataRow>().ToArray();
 
         private static void Pick(Form f, string combo, string text)
         {

@@ -27,7 +27,7 @@ namespace RABProApp.Tests
             Ui.Sta(() =>
             {
                 using var main = Ui.StartMain();
-                var tables = Ui.Get<Dictionary<string, DataTable>>(main, "_moduleTables");
+                var tables = Ui.Tables(main);
                 tables["PROYEK"].Rows.Add("P-01", "Gedung Kantor", "PT Klien", "Bandung");
                 var proyek = tables["PROYEK"].Rows[0];
                 proyek["Provinsi"] = "Jawa Barat";

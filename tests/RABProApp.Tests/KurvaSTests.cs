@@ -16,7 +16,7 @@ namespace RABProApp.Tests
             Ui.Sta(() =>
             {
                 using var main = Ui.StartMain();
-                var tables = Ui.Get<Dictionary<string, DataTable>>(main, "_moduleTables");
+                var tables = Ui.Tables(main);
                 tables["PROYEK"].Rows.Add("P-01", "Gedung Kantor", "PT Klien", "Bandung");
                 // 60 % over weeks 1-2 and 40 % over weeks 2-4 overlap in week 2.
                 tables["JADWAL"].Rows.Add("P-01", "PEKERJAAN PERSIAPAN", "Galian", 60m, 1, 2);

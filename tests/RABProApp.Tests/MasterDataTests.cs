@@ -51,16 +51,16 @@ namespace RABProApp.Tests
 
                 Ui.Click(main, "Data Material");
                 var grid = Ui.Get<DataGridView>(main, "dgvMaster");
-                Pick(Ui.Get<ComboBox>(main, "cmbFilterProvinsi"), Jabar);
+                Ui.PickRegion(Ui.Get<ComboBox>(main, "cmbFilterProvinsi"), Jabar);
                 Assert.Equal(KabBandung, Assert.Single(grid.Rows.Cast<DataGridViewRow>()).Cells["Kabupaten/Kota"].Value);
-                Pick(Ui.Get<ComboBox>(main, "cmbFilterKabKota"), "Kabupaten Bekasi");
+                Ui.PickRegion(Ui.Get<ComboBox>(main, "cmbFilterKabKota"), "Kabupaten Bekasi");
                 Assert.Empty(grid.Rows);
-                Pick(Ui.Get<ComboBox>(main, "cmbFilterKabKota"), KabBandung);
+                Ui.PickRegion(Ui.Get<ComboBox>(main, "cmbFilterKabKota"), KabBandung);
 
                 grid.CurrentCell = grid.Rows[0].Cells[0];
                 using (var m = new Modals(f => { Fill(f, null, null, null, "1500", null, null); Ui.Click(f, "Simpan"); }, Ui.Press("OK")))
                     Ui.Click(main, "Edit");
-                DataTable material = Tables(main)["MATERIAL"];
+                DataTable material = Ui.Tables(main)["MATERIAL"];
                 Assert.Equal(1500m, material.Select($"[Provinsi] = '{Jabar}'").Single()["Harga Satuan (Rp)"]);
 
                 grid.CurrentCell = grid.Rows[0].Cells[0];
@@ -121,7 +121,7 @@ namespace RABProApp.Tests
                 Assert.Contains("1 data baru ditambahkan", text);
                 Assert.Contains("1 data diperbarui", text);
 
-                var alat = Tables(main)["ALAT"].AsEnumerable().ToList();
+                var alat = Ui.Tables(main)["ALAT"].AsEnumerable().ToList();
                 Assert.Equal(2, alat.Count);
                 Assert.Equal(335000m, alat.Single(r => (string)r["Provinsi"] == Jabar)["Tarif Sewa (Rp)"]);
                 Assert.Equal(350000m, alat.Single(r => (string)r["Provinsi"] == Dki)["Tarif Sewa (Rp)"]);
@@ -157,14 +157,11 @@ namespace RABProApp.Tests
                 }
                 Assert.Contains("tidak memiliki data", UploadFile(main, Workbook(AlatHeaders)));
                 Assert.Contains("Tidak ada data", UploadFile(main, Workbook(AlatHeaders, new[] { "", "x", "", "", Jabar, KabBandung })));
-                Assert.Empty(Tables(main)["ALAT"].Rows);
+                Assert.Empty(Ui.Tables(main)["ALAT"].Rows);
             });
         }
 
         // ---- helpers ----
-
-        private static System.Collections.Generic.Dictionary<string, DataTable> Tables(MainForm main) =>
-            Ui.Get<System.Collections.Generic.Dictionary<string, DataTable>>(main, "_moduleTables");
 
         /// <summary>Fills FormInputModal: its text boxes in column order, then the region pickers.</summary>
         private static void Fill(Form f, string? code, string? name, string? unit, string? price, string? prov, string? kab)
@@ -179,12 +176,9 @@ namespace RABProApp.Tests
         private static void PickAll(Form f, string prov, string kab)
         {
             var combos = Ui.All(f).OfType<ComboBox>().ToList();
-            Pick(combos[0], prov);
-            Pick(combos[1], kab);
+            Ui.PickRegion(combos[0], prov);
+            Ui.PickRegion(combos[1], kab);
         }
-
-        private static void Pick(ComboBox combo, string name) =>
-            combo.SelectedItem = combo.Items.Cast<object>().First(i => i is DataRow r && (string)r["Name"] == name);
 
         private static string Workbook(string[] headers, params string[][] rows)
         {

@@ -20,7 +20,7 @@ namespace RABProApp.Tests
         private static MainForm StartWithProject(int rabRows, out Dictionary<string, DataTable> tables)
         {
             var main = Ui.StartMain();
-            tables = Ui.Get<Dictionary<string, DataTable>>(main, "_moduleTables");
+            tables = Ui.Tables(main);
             tables["PROYEK"].Rows.Add("P-01", "Gedung Kantor Dinas", "Dinas PU", "Jl. Asia Afrika, Bandung");
             var profil = tables["PROFIL"].Rows[0];
             profil["Nama Perusahaan"] = "CV Karya Bangun";

@@ -76,7 +76,7 @@ public class ProjectAndDashboardTests
             Assert.Contains("wajib dipilih", m.Texts[1]);
             Assert.Contains("diperbarui", m.Texts[6]);
             Assert.Contains("dihapus", m.Texts[8]);
-            DataRow left = Assert.Single(Tables(main)["PROYEK"].Rows.Cast<DataRow>());
+            DataRow left = Assert.Single(Ui.Tables(main)["PROYEK"].Rows.Cast<DataRow>());
             Assert.Equal(new object[] { "P-02", "Jembatan Kali Code", "", "Sleman", Diy, "Kabupaten Sleman" }, left.ItemArray);
             Assert.Equal(1, grid.Rows.Count);
         });
@@ -98,7 +98,7 @@ public class ProjectAndDashboardTests
             Assert.Contains("berhasil disimpan", m.Texts.Last());
             Assert.Equal("PT Bangun Jaya|☎ 022-123456", Ui.Get<Label>(main, "lblProfilNama").Text + "|" + Ui.Get<Label>(main, "lblProfilTelepon").Text);
             Assert.NotNull(Ui.Get<PictureBox>(main, "picProfilLogo").Image);
-            Assert.Equal(File.ReadAllBytes(logo), (byte[])Tables(main)["PROFIL"].Rows[0]["Logo"]);
+            Assert.Equal(File.ReadAllBytes(logo), (byte[])Ui.Tables(main)["PROFIL"].Rows[0]["Logo"]);
         });
     }
 
@@ -150,10 +150,10 @@ public class ProjectAndDashboardTests
             using var main = Ui.StartMain(xml: saved);
             Assert.Equal("1", Ui.Get<Label>(main, "lblDashProyekValue").Text);
             Assert.Equal(new object[] { "P-07", "Sekolah", "", "Sleman", Diy, "Kabupaten Sleman" },
-                Tables(main)["PROYEK"].Rows[0].ItemArray);
+                Ui.Tables(main)["PROYEK"].Rows[0].ItemArray);
             Nav(main, "Profil");
             Assert.Equal("CV Karya", Ui.Get<Label>(main, "lblProfilNama").Text);
-            Assert.Equal(File.ReadAllBytes(logo), (byte[])Tables(main)["PROFIL"].Rows[0]["Logo"]);
+            Assert.Equal(File.ReadAllBytes(logo), (byte[])Ui.Tables(main)["PROFIL"].Rows[0]["Logo"]);
         });
     }
 
@@ -173,7 +173,7 @@ public class ProjectAndDashboardTests
             // when the location says "Kota"; no match leaves the row blank, a filled row stays.
             Assert.Equal(new[] { Diy + "/Kabupaten Sleman", "Jawa Barat/Kota Bandung",
                 "Jawa Barat/Kabupaten Bandung", "/", "Jawa Barat/Kota Bandung" },
-                Tables(main)["PROYEK"].Rows.Cast<DataRow>().Select(r => $"{r["Provinsi"]}/{r["Kabupaten/Kota"]}"));
+                Ui.Tables(main)["PROYEK"].Rows.Cast<DataRow>().Select(r => $"{r["Provinsi"]}/{r["Kabupaten/Kota"]}"));
             main.Close();
             saved = File.ReadAllText(DataPath);
         });
@@ -233,8 +233,6 @@ public class ProjectAndDashboardTests
         return sw.ToString().Replace("encoding=\"utf-16\"", "");
     }
 
-    private static Dictionary<string, DataTable> Tables(MainForm main) => Ui.Get<Dictionary<string, DataTable>>(main, "_moduleTables");
-
     private static Dictionary<string, Control> Inputs(Form f) => Ui.Get<Dictionary<string, Control>>(f, "_inputControls");
 
     private static void FillProject(Form f, string kode, string nama, string lokasi, string? provinsi, string? kabupaten)
@@ -242,13 +240,10 @@ public class ProjectAndDashboardTests
         Inputs(f)["Kode Proyek"].Text = kode;
         Inputs(f)["Nama Proyek"].Text = nama;
         Inputs(f)["Lokasi"].Text = lokasi;
-        if (provinsi != null) Pick((ComboBox)Inputs(f)["Provinsi"], provinsi);
-        if (kabupaten != null) Pick((ComboBox)Inputs(f)["Kabupaten/Kota"], kabupaten);
+        if (provinsi != null) Ui.PickRegion((ComboBox)Inputs(f)["Provinsi"], provinsi);
+        if (kabupaten != null) Ui.PickRegion((ComboBox)Inputs(f)["Kabupaten/Kota"], kabupaten);
         Ui.Click(f, "Simpan");
     }
-
-    private static void Pick(ComboBox box, string name) =>
-        box.SelectedItem = box.Items.Cast<DataRow>().First(r => r["Name"].ToString() == name);
 
     private static void Nav(MainForm main, string menu) => Ui.Get<Button>(main, "btnNav" + menu).PerformClick();
 

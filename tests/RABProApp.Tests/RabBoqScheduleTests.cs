@@ -22,7 +22,7 @@ namespace RABProApp.Tests
         private static MainForm Start(out Dictionary<string, DataTable> t)
         {
             var main = Ui.StartMain();
-            t = Ui.Get<Dictionary<string, DataTable>>(main, "_moduleTables");
+            t = Ui.Tables(main);
             foreach (var (kode, prov, kab) in new[] { ("P-01", Diy, Sleman), ("P-02", "Bali", "Kota Denpasar") })
             {
                 var p = t["PROYEK"].Rows.Add(kode, "Proyek " + kode, "PT Klien", kab);
@@ -190,7 +190,7 @@ namespace RABProApp.Tests
                 }
 
                 using var again = Ui.StartMain(xml: xml);
-                var row = Ui.Get<Dictionary<string, DataTable>>(again, "_moduleTables")["JADWAL"].Select("[Uraian Pekerjaan] = 'Beton fc 20'").Single();
+                var row = Ui.Tables(again)["JADWAL"].Select("[Uraian Pekerjaan] = 'Beton fc 20'").Single();
                 Assert.Equal((58.61m, 2, 4), ((decimal)row["Bobot (%)"], (int)row["Minggu Mulai"], (int)row["Durasi (Minggu)"]));
             });
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -44,6 +45,13 @@ namespace RABProApp.Tests
             Application.DoEvents();
             return main;
         }
+
+        /// <summary>MainForm's module tables, as its screens read and write them.</summary>
+        public static Dictionary<string, DataTable> Tables(MainForm main) => Get<Dictionary<string, DataTable>>(main, "_moduleTables");
+
+        /// <summary>Selects the region row of that name in a region combo box.</summary>
+        public static void PickRegion(ComboBox box, string name) =>
+            box.SelectedItem = box.Items.Cast<object>().First(i => i is DataRow r && r["Name"].ToString() == name);
 
         public static T Get<T>(object target, string field) =>
             (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(target)!;
