@@ -375,9 +375,10 @@ namespace RABProApp.Forms
             {
                 var row = dtDetail.NewRow();
                 row["Kategori"] = item.Category;
-                row["Nama Komponen"] = item.Name;
+                string nama = item.Name;
+                row["Harga Satuan (Rp)"] = LookupPrice(item.Category, ref nama);
+                row["Nama Komponen"] = nama;
                 row["Koefisien"] = item.Coefficient;
-                row["Harga Satuan (Rp)"] = LookupPrice(item.Category, item.Name);
                 dtDetail.Rows.Add(row);
             }
 
@@ -410,7 +411,11 @@ namespace RABProApp.Forms
             dt.Columns.Contains("Tarif Upah (Rp)") ? "Tarif Upah (Rp)" :
             dt.Columns.Contains("Tarif Sewa (Rp)") ? "Tarif Sewa (Rp)" : "";
 
-        private decimal LookupPrice(string category, string name)
+        /// <summary>
+        /// When a master row is found, name becomes that row's name, so the saved component
+        /// names the row its price came from.
+        /// </summary>
+        private decimal LookupPrice(string category, ref string name)
         {
             // Without both a province and a district, every price is 0.
             if (cmbProvinsi?.SelectedItem is not DataRow provinsiRow || cmbKabupaten?.SelectedItem is not DataRow kabupatenRow)
@@ -440,6 +445,7 @@ namespace RABProApp.Forms
                 );
 
             if (row is null) return 0;
+            name = row[nameCol]?.ToString() ?? name;
             // A price that cannot be parsed gives 0, which Save later reports as a missing price.
             if (!decimal.TryParse(row[priceCol]?.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out decimal harga))
                 return 0;

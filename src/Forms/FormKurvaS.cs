@@ -163,12 +163,9 @@ namespace RABProApp.Forms
             _totalMinggu = 1;
             foreach (DataRow r in _dtJadwal.Rows)
             {
-                // When the schedule has a Kode Proyek column, only rows of the active project
-                // count. A null code compares as "" and case is ignored. The second pass uses the
-                // same filter, so both passes see the same rows.
-                if (_dtJadwal.Columns.Contains("Kode Proyek") &&
-                    !string.Equals(r["Kode Proyek"] != DBNull.Value ? r["Kode Proyek"]?.ToString() ?? "" : "",
-                                  _kodeProyekAktif, StringComparison.OrdinalIgnoreCase))
+                // Only rows of the active project count. The second pass uses the same filter, so
+                // both passes see the same rows.
+                if (MilikProyekLain(r))
                     continue;
 
                 // An unparsable or non-positive start or duration becomes 1. Example: start 3 with
@@ -185,9 +182,7 @@ namespace RABProApp.Forms
             var rencanaMingguan = new decimal[_totalMinggu + 1];
             foreach (DataRow r in _dtJadwal.Rows)
             {
-                if (_dtJadwal.Columns.Contains("Kode Proyek") &&
-                    !string.Equals(r["Kode Proyek"] != DBNull.Value ? r["Kode Proyek"]?.ToString() ?? "" : "",
-                                  _kodeProyekAktif, StringComparison.OrdinalIgnoreCase))
+                if (MilikProyekLain(r))
                     continue;
 
                 // An unparsable weight counts as 0 and adds nothing.
@@ -222,6 +217,15 @@ namespace RABProApp.Forms
                 _rencanaKumulatif[m] = Math.Round(_rencanaKumulatif[m], 2);
         }
 
+        /// <summary>
+        /// True when the row's table has a Kode Proyek column and the row belongs to another
+        /// project. A null code compares as "" and case is ignored.
+        /// </summary>
+        private bool MilikProyekLain(DataRow r) =>
+            r.Table.Columns.Contains("Kode Proyek") &&
+            !string.Equals(r["Kode Proyek"] != DBNull.Value ? r["Kode Proyek"]?.ToString() ?? "" : "",
+                           _kodeProyekAktif, StringComparison.OrdinalIgnoreCase);
+
         // ─── Isi Tabel Mingguan ───────────────────────────────────────────────
         private void BuatTabelTampilan()
         {
@@ -242,8 +246,9 @@ namespace RABProApp.Forms
                 // Cari nilai realisasi existing
                 foreach (DataRow rr in _dtRealisasi.Rows)
                 {
-                    // The first row with a matching week wins. Weeks with no row, or with only
-                    // unparsable values, show 0.
+                    // The first row of the active project with a matching week wins. Weeks with
+                    // no row, or with only unparsable values, show 0.
+                    if (MilikProyekLain(rr)) continue;
                     int.TryParse(rr["Minggu Ke"]?.ToString(), out int mkRr);
                     if (mkRr == m)
                     {
@@ -286,9 +291,10 @@ namespace RABProApp.Forms
             realisasiList[0]  = 0;
 
             // Sync tabel tampilan → _dtRealisasi (untuk penyimpanan DB)
-            _dtRealisasi.Rows.Clear();
-            // _dtRealisasi was emptied above and now gets exactly one row per shown week, so any
-            // rows it held for other weeks or other project codes are gone afterwards.
+            foreach (DataRow lama in _dtRealisasi.Select())
+                if (!MilikProyekLain(lama)) _dtRealisasi.Rows.Remove(lama);
+            // The active project's rows were removed above and it now gets exactly one row per
+            // shown week; rows of other projects stay.
             foreach (DataRow dr in _dtTampilan.Rows)
             {
                 // Users can't add rows, so every Minggu Ke lies in 1.._totalMinggu and indexes

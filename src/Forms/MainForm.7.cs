@@ -18,10 +18,9 @@ namespace RABProApp.Forms
         {
             try
             {
-                // Only the unfiltered table is checked here; the rows for the active project are
-                // selected next and may still be none.
-                if (!_moduleTables.ContainsKey("JADWAL") ||
-                    _moduleTables["JADWAL"].Rows.Count == 0)
+                DataTable jadwalItemProyekAktif = FilterDataProyekAktif(
+                    _moduleTables.ContainsKey("JADWAL") ? _moduleTables["JADWAL"] : null);
+                if (jadwalItemProyekAktif.Rows.Count == 0)
                 {
                     MessageBox.Show(
                         "Data Time Schedule masih kosong. Silakan sinkronkan jadwal terlebih dahulu.",
@@ -31,8 +30,6 @@ namespace RABProApp.Forms
                     );
                     return;
                 }
-
-                DataTable jadwalItemProyekAktif = FilterDataProyekAktif(_moduleTables["JADWAL"]);
 
                 DataTable realisasiItemProyekAktif = _moduleTables.ContainsKey("JADWAL_REALISASI")
                     ? FilterDataProyekAktif(_moduleTables["JADWAL_REALISASI"])
@@ -779,9 +776,9 @@ if (usedRange != null)
                         // their current tables.
                         if (_moduleTables.ContainsKey(dt.TableName))
                         {
-                            // BOQ files saved without a "Kode Proyek" column gain it here;
-                            // existing rows get DBNull in that column.
-                            if (dt.TableName == "BOQ" &&
+                            // BOQ and realisation tables saved without a "Kode Proyek" column
+                            // gain it here; existing rows get DBNull in that column.
+                            if ((dt.TableName == "BOQ" || dt.TableName == "JADWAL_REALISASI") &&
                             !dt.Columns.Contains("Kode Proyek"))
                             {
                                 dt.Columns.Add(

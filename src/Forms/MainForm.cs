@@ -558,7 +558,8 @@ namespace RABProApp.Forms
 
             // --- REALISASI MINGGUAN BASELINE ---
             DataTable dtRealisasi = new DataTable();
-            // Each row holds one week's cumulative realised percentage.
+            // Each row holds one week's cumulative realised percentage for one project.
+            dtRealisasi.Columns.Add("Kode Proyek", typeof(string));
             dtRealisasi.Columns.Add("Minggu Ke", typeof(int));
             dtRealisasi.Columns.Add("Realisasi Kumulatif (%)", typeof(decimal));
             _moduleTables["JADWAL_REALISASI"] = dtRealisasi;

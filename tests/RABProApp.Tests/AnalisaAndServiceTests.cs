@@ -127,6 +127,30 @@ namespace RABProApp.Tests
                     Assert.Contains("sudah ada", m.Texts[1]);
                 }
                 Assert.Single(Analisa(main));
+
+                // "Excavator" is priced through its alias, and the saved name is the master row's, so an edit prices it again.
+                Ui.Tables(main)["ALAT"].Rows.Add("A-1", "Excavator PC200", "jam", 450000m, "Bali", "Kabupaten Badung");
+                Ui.Tables(main)["UPAH"].Rows.Add("K-Kenek", "Kenek", "OH", 90000m, "Bali", "Kabupaten Badung");
+                using (new Modals(f =>
+                {
+                    Ui.Get<TextBox>(f, "txtKode").Text = "G-02";
+                    Pick(f, "cmbProvinsi", "Bali");
+                    Pick(f, "cmbTemplate", "Pekerjaan Galian Tanah");
+                    Pick(f, "cmbKabupaten", "Kabupaten Badung");
+                    Ui.Click(f, "Generate & Simpan");
+                }, Ui.Press("OK")))
+                    Ui.Click(main, "Generate");
+                var grid = Ui.Get<DataGridView>(main, "dgvMaster");
+                grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => r.Cells["Kode AHS"].Value.ToString() == "G-02").Cells[0];
+                string[] detail = null!;
+                using (new Modals(f =>
+                {
+                    detail = ((FormAnalisaModal)f).DtDetailTemp!.Rows.Cast<DataRow>().Select(r => $"{r["Kategori"]} {r["Nama Komponen"]} {r["Harga Satuan (Rp)"]:0}").ToArray();
+                    Ui.Click(f, "Simpan AHS");
+                }, Ui.Press("OK")))
+                    Ui.Click(main, "Edit");
+                Assert.Equal(new[] { "Peralatan Excavator PC200 450000", "Upah Pekerja Ahli 120000", "Upah Kenek 90000" }, detail);
+                Assert.Equal(0.08m * 450000 + 0.1m * 120000 + 0.1m * 90000, Analisa(main).Single(r => r["Kode AHS"].ToString() == "G-02")["Biaya Satuan AHS (Rp)"]);
             });
         }
 

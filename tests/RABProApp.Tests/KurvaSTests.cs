@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using RABProApp.Forms;
@@ -51,7 +52,26 @@ namespace RABProApp.Tests
                 Assert.Equal(new[] { 0m, 30m, 73.33m, 86.67m, 100m }, rencana);
                 Assert.Equal(new[] { 0m, 25m, 100m, 0m, 0m }, realisasi);
                 Assert.True(rencanaPixels > 100 && realisasiPixels > 100, $"{rencanaPixels} / {realisasiPixels}");
-                Assert.Equal(new[] { 25m, 100m, 0m, 0m }, tables["JADWAL_REALISASI"].Rows.Cast<DataRow>().Select(r => (decimal)r["Realisasi Kumulatif (%)"]));
+
+                // P-02's window shows none of P-01's realisation, and typing P-02's keeps P-01's, also after a restart.
+                tables["PROYEK"].Rows.Add("P-02", "Gudang", "PT Lain", "Bogor");
+                tables["JADWAL"].Rows.Add("P-02", "PEKERJAAN PERSIAPAN", "Urugan", 100m, 1, 1);
+                Ui.Call(main, "LoadProyekAktif");
+                Ui.Get<ComboBox>(main, "cmbProyekAktif").SelectedIndex = 1;
+                object shown = null!;
+                using (new Modals(f =>
+                {
+                    var grid = Ui.Find<DataGridView>(f, g => g.Columns.Contains("Realisasi Kumulatif (%)"));
+                    shown = grid.Rows[0].Cells["Realisasi Kumulatif (%)"].Value;
+                    grid.Rows[0].Cells["Realisasi Kumulatif (%)"].Value = 10m;
+                    Ui.Click(f, "Perbarui Grafik");
+                    Ui.Click(f, "Tutup");
+                }))
+                    Ui.Click(main, "Lihat Kurva-S");
+                Assert.Equal(0m, shown);
+                using var restarted = Ui.StartMain(xml: File.ReadAllText(Path.Combine(Application.StartupPath, "RAB_Data.xml")));
+                Assert.Equal(new[] { "P-01 1 25", "P-01 2 100", "P-01 3 0", "P-01 4 0", "P-02 1 10" }, Ui.Tables(restarted)["JADWAL_REALISASI"].Rows.Cast<DataRow>()
+                    .Select(r => $"{r["Kode Proyek"]} {r["Minggu Ke"]} {(decimal)r["Realisasi Kumulatif (%)"]:0.##}").OrderBy(t => t));
             });
         }
     }

@@ -99,7 +99,8 @@ namespace RABProApp.Tests
                 using var main = StartWithProject(0, out var tables);
                 tables["JADWAL"].Rows.Add("P-01", "PEKERJAAN PERSIAPAN", "Galian", 60m, 1, 2);
                 tables["JADWAL"].Rows.Add("P-01", "PEKERJAAN STRUKTUR", "Beton", 40m, 2, 3);
-                tables["JADWAL_REALISASI"].Rows.Add(1, 20m);
+                tables["JADWAL_REALISASI"].Rows.Add("P-02", 1, 50m);
+                tables["JADWAL_REALISASI"].Rows.Add("P-01", 1, 20m);
                 string text = Cetak(main, "Kurva-S", out _);
 
                 Assert.Matches(@"1\s+30\.00\s+30\.00\s+20\.00", text);
@@ -113,16 +114,20 @@ namespace RABProApp.Tests
         }
 
         [Fact]
-        public void AProjectWithNoRabRowsIsRefusedWithAMessage()
+        public void AProjectWithNoRabOrScheduleRowsIsRefusedWithAMessage()
         {
             Ui.Sta(() =>
             {
                 using var main = StartWithProject(0, out var tables);
                 tables["RAB"].Rows.Add("P-02", "1", "PEKERJAAN PERSIAPAN", "Galian proyek lain", 1m, "m3", 1000m);
+                tables["JADWAL"].Rows.Add("P-02", "PEKERJAAN PERSIAPAN", "Galian proyek lain", 100m, 1, 1);
                 Ui.Click(main, "Laporan");
-                using var modals = new Modals(f => { Ui.Click(f, "Laporan RAB"); f.Close(); }, Ui.Press("OK"));
-                Ui.Click(main, "Cetak / Export");
-                Assert.Contains("RAB untuk proyek aktif masih kosong.", modals.Texts[1]);
+                foreach (var (report, message) in new[] { ("Laporan RAB", "RAB untuk proyek aktif masih kosong."), ("Kurva-S", "Data Time Schedule masih kosong.") })
+                {
+                    using var modals = new Modals(f => { Ui.Click(f, report); f.Close(); }, Ui.Press("OK"));
+                    Ui.Click(main, "Cetak / Export");
+                    Assert.Contains(message, modals.Texts[1]);
+                }
             });
         }
     }
