@@ -161,7 +161,7 @@ namespace RABProApp.Forms
             txtKodeAHS.Text = Val(0, "Kode AHS", "Kode Analisa", "Kode"); txtNamaPekerjaan.Text = Val(1, "Item Pekerjaan", "Nama Pekerjaan");
             // DropDownList only selects listed items, so a stored value outside the preset list is
             // added first.
-            string div = Val(0, "Divisi"); if (!string.IsNullOrWhiteSpace(div)) { if (!cmbDivisi.Items.Contains(div)) cmbDivisi.Items.Add(div); cmbDivisi.SelectedItem = div; }
+            string div = Val(3, "Divisi"); if (!string.IsNullOrWhiteSpace(div)) { if (!cmbDivisi.Items.Contains(div)) cmbDivisi.Items.Add(div); cmbDivisi.SelectedItem = div; }
             // Province must be selected before kabupaten, and both before the component loop
             // below, because Find prices each component at the selected region. LoadKab is called
             // directly so the kabupaten list is filled even when no province name matched.

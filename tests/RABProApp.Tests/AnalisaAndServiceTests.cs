@@ -150,7 +150,9 @@ namespace RABProApp.Tests
                 }, Ui.Press("OK")))
                     Ui.Click(main, "Edit");
                 Assert.Equal(new[] { "Peralatan Excavator PC200 450000", "Upah Pekerja Ahli 120000", "Upah Kenek 90000" }, detail);
-                Assert.Equal(0.08m * 450000 + 0.1m * 120000 + 0.1m * 90000, Analisa(main).Single(r => r["Kode AHS"].ToString() == "G-02")["Biaya Satuan AHS (Rp)"]);
+                // Generate AHS leaves Divisi empty, so the edit offers the first division instead of the code.
+                row = Analisa(main).Single(r => r["Kode AHS"].ToString() == "G-02");
+                Assert.Equal(new object[] { "PEKERJAAN PERSIAPAN", 0.08m * 450000 + 0.1m * 120000 + 0.1m * 90000 }, new[] { row["Divisi"], row["Biaya Satuan AHS (Rp)"] });
             });
         }
 
