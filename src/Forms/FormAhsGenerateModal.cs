@@ -446,11 +446,9 @@ namespace RABProApp.Forms
 
             if (row is null) return 0;
             name = row[nameCol]?.ToString() ?? name;
-            // A price that cannot be parsed gives 0, which Save later reports as a missing price.
-            if (!decimal.TryParse(row[priceCol]?.ToString(), System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out decimal harga))
-                return 0;
-
-            return harga;
+            // A decimal cell is taken as it is; text that cannot be parsed gives 0, which Save later
+            // reports as a missing price.
+            return ToDecimal(row[priceCol]);
         }
 
         private double ToDouble(object? value)

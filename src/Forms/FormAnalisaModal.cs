@@ -68,7 +68,7 @@ namespace RABProApp.Forms
 
             // Lists only active provinces, sorted by name. A null region table leaves the list
             // empty.
-            foreach (var r in _dtRegions?.AsEnumerable().Where(r => r["Level"]?.ToString() == "PROVINSI" && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString()) ?? Enumerable.Empty<DataRow>()) cmbProvinsi.Items.Add(r);
+            foreach (var r in _dtRegions?.AsEnumerable().Where(r => r["Level"]?.ToString() == "PROVINSI" && r["IsActive"] != DBNull.Value && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString()) ?? Enumerable.Empty<DataRow>()) cmbProvinsi.Items.Add(r);
             cmbProvinsi.SelectedIndexChanged += (s, e) => LoadKab();
             cmbKabupatenKota.SelectedIndexChanged += (s, e) => LoadComponents();
             
@@ -82,13 +82,13 @@ namespace RABProApp.Forms
             grpKomponen.Controls.AddRange(new Control[] { new Label { Text = "Kategori", Left = 15, Top = 22, AutoSize = true, ForeColor = Color.White }, cmbKategori, new Label { Text = "Pilih Komponen", Left = 140, Top = 22, AutoSize = true, ForeColor = Color.White }, cmbKomponen, new Label { Text = "Koefisien", Left = 455, Top = 22, AutoSize = true, ForeColor = Color.White }, txtKoefisien, btnTambah });
             Controls.Add(grpKomponen);
 
-            dgvDetail = new DataGridView { Left = 20, Top = 165, Width = 800, Height = 230, DataSource = DtDetailTemp, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill, BackgroundColor = Color.FromArgb(30, 41, 59), ForeColor = Color.Black, AllowUserToAddRows = false };
+            dgvDetail = new DataGridView { Left = 20, Top = 165, Width = 800, Height = 230, DataSource = DtDetailTemp, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill, BackgroundColor = Color.FromArgb(30, 41, 59), ForeColor = Color.Black, AllowUserToAddRows = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect };
             Controls.Add(dgvDetail);
 
             var btnHapus = new Button { Text = "🗑 Hapus Komponen Terpilih", Left = 20, Top = 405, Width = 190, Height = 35, BackColor = Color.FromArgb(225, 29, 72), ForeColor = Color.White, FlatStyle = FlatStyle.Flat };
-            // Removing the grid row removes the bound DtDetailTemp row, so the total is
-            // recalculated.
-            btnHapus.Click += (s, e) => { if (dgvDetail.SelectedRows.Count > 0) { dgvDetail.Rows.RemoveAt(dgvDetail.SelectedRows[0].Index); Hitung(); } };
+            // The selected row's bound DtDetailTemp row is removed (under Mono the grid's own
+            // RemoveAt drops only the grid row and leaves the data), and the total is recalculated.
+            btnHapus.Click += (s, e) => { if (dgvDetail.SelectedRows.Count > 0) { DtDetailTemp.Rows.Remove(((DataRowView)dgvDetail.SelectedRows[0].DataBoundItem).Row); Hitung(); } };
             Controls.Add(btnHapus);
 
             Controls.Add(new Label { Text = "Biaya Satuan AHS Total (Rp):", Left = 430, Top = 410, AutoSize = true, Font = new Font("Segoe UI", 10, FontStyle.Bold) });
@@ -108,7 +108,7 @@ namespace RABProApp.Forms
             cmbKabupatenKota.Items.Clear(); if (!(cmbProvinsi.SelectedItem is DataRow pr)) return; int id = Convert.ToInt32(pr["Id"]);
             // Only active kabupaten whose ParentId equals the selected province Id are listed.
             // Rows with a null ParentId are excluded.
-            foreach (var r in _dtRegions.AsEnumerable().Where(r => r["Level"]?.ToString() == "KABUPATEN_KOTA" && r["ParentId"] != DBNull.Value && Convert.ToInt32(r["ParentId"]) == id && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString())) cmbKabupatenKota.Items.Add(r);
+            foreach (var r in _dtRegions.AsEnumerable().Where(r => r["Level"]?.ToString() == "KABUPATEN_KOTA" && r["ParentId"] != DBNull.Value && Convert.ToInt32(r["ParentId"]) == id && r["IsActive"] != DBNull.Value && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString())) cmbKabupatenKota.Items.Add(r);
             // Selecting the first kabupaten reloads the components through its change handler.
             if (cmbKabupatenKota.Items.Count > 0) cmbKabupatenKota.SelectedIndex = 0; else LoadComponents();
         }

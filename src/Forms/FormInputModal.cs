@@ -171,7 +171,7 @@ namespace RABProApp.Forms
             // Regencies link to their province through ParentId = Id.
             int parentId = Convert.ToInt32(prov["Id"]);
             foreach (var r in (_regions ?? new DataTable()).AsEnumerable()
-                .Where(r => r["Level"]?.ToString() == "KABUPATEN_KOTA" && r["ParentId"] != DBNull.Value && Convert.ToInt32(r["ParentId"]) == parentId && Convert.ToBoolean(r["IsActive"]))
+                .Where(r => r["Level"]?.ToString() == "KABUPATEN_KOTA" && r["ParentId"] != DBNull.Value && Convert.ToInt32(r["ParentId"]) == parentId && r["IsActive"] != DBNull.Value && Convert.ToBoolean(r["IsActive"]))
                 .OrderBy(r => r["Name"].ToString())) _cmbKabupaten.Items.Add(r);
         }
 
@@ -226,8 +226,9 @@ namespace RABProApp.Forms
             // place.
             if (_existingRow != null)
             {
+                // Expression columns have no input and are computed by the table itself.
                 foreach (DataColumn col in _sourceTable.Columns)
-                    if (ResultRow[col] != null) _existingRow[col] = ResultRow[col];
+                    if (col.Expression.Length == 0 && ResultRow[col] != DBNull.Value) _existingRow[col] = ResultRow[col];
                 ResultRow = _existingRow;
             }
 

@@ -120,7 +120,7 @@ namespace RABProApp.Forms
             btnHapusLogo.FlatAppearance.BorderSize = 0;
             // Both the bytes and the preview are cleared, so saving afterwards stores DBNull in
             // Logo.
-            btnHapusLogo.Click += (s, e) => { _logoBytes = null; picLogo.Image = null; };
+            btnHapusLogo.Click += (s, e) => { _logoBytes = null; TampilkanLogo(); };
             Controls.Add(btnHapusLogo);
 
             // ── Penanggung Jawab Dokumen ──
@@ -226,17 +226,17 @@ namespace RABProApp.Forms
 
         private void TampilkanLogo()
         {
+            // The image shown before is released; the picture box never disposes it.
+            picLogo.Image?.Dispose();
             if (_logoBytes == null || _logoBytes.Length == 0)
             {
                 picLogo.Image = null;
                 return;
             }
-            // Logo bytes must already be a valid image, because this is the only place they are
-            // decoded. Oversized files are rejected earlier, before reaching this point.
-            using (var ms = new System.IO.MemoryStream(_logoBytes))
-            {
-                picLogo.Image = Image.FromStream(ms);
-            }
+            // This is the only place logo bytes are decoded; bytes that are no image throw
+            // ArgumentException. The stream stays open, because GDI+ reads the image from it
+            // for as long as the image lives. Oversized files are rejected earlier.
+            picLogo.Image = Image.FromStream(new System.IO.MemoryStream(_logoBytes));
         }
 
         private void BtnPilihLogo_Click(object sender, EventArgs e)
@@ -252,8 +252,16 @@ namespace RABProApp.Forms
                     MessageBox.Show("Ukuran logo terlalu besar. Maksimal 2 MB.", "Peringatan", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
+                // A file that is no image is refused with a message, and the previous logo stays.
+                var logoLama = _logoBytes;
                 _logoBytes = bytes;
-                TampilkanLogo();
+                try { TampilkanLogo(); }
+                catch (ArgumentException)
+                {
+                    _logoBytes = logoLama;
+                    TampilkanLogo();
+                    MessageBox.Show("File yang dipilih bukan gambar yang valid.", "Peringatan", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                }
             }
         }
 

@@ -33,11 +33,12 @@ public partial class MainForm : Form
         string namaPenyetuju = Get("Nama Penyetuju"), jabPenyetuju = Get("Jabatan Penyetuju");
         lblProfilPenyetuju!.Text = "Penyetuju : " + (string.IsNullOrWhiteSpace(namaPenyetuju) ? "-" : $"{namaPenyetuju} ({jabPenyetuju})");
 
-        // A non-null Logo cell must hold a byte array, or the cast throws.
+        // A non-null Logo cell must hold a byte array, or the cast throws. The logo shown before
+        // is released, and the new one keeps its stream open, as GDI+ reads from it later.
+        picProfilLogo!.Image?.Dispose();
         if (row["Logo"] != DBNull.Value && row["Logo"] != null)
         {
-            using MemoryStream ms = new((byte[])row["Logo"]);
-            picProfilLogo!.Image = Image.FromStream(ms);
+            picProfilLogo!.Image = Image.FromStream(new MemoryStream((byte[])row["Logo"]));
         }
         else
         {

@@ -590,7 +590,7 @@ namespace RABProApp.Forms
             if (dtRAB == null || !dtRAB.Columns.Contains("Divisi") || !dtRAB.Columns.Contains("Total Biaya (Rp)")) return;
 
             // Groups are sorted by division name.
-            foreach (var group in dtRAB.AsEnumerable().GroupBy(row => row["Divisi"]?.ToString() ?? "Tanpa Divisi").OrderBy(g => g.Key))
+            foreach (var group in dtRAB.AsEnumerable().GroupBy(row => row["Divisi"] as string ?? "Tanpa Divisi").OrderBy(g => g.Key))
             {
                 decimal totalDivisi = 0;
                 foreach (var row in group)
@@ -645,7 +645,7 @@ namespace RABProApp.Forms
             }
             else if (_activeMenu == "ANALISA")
             {
-                using (var f = new FormAnalisaModal(dt, _moduleTables["MATERIAL"], _moduleTables["UPAH"], _moduleTables["ALAT"], _moduleTables["REGIONS"]))
+                using (var f = new FormAnalisaModal(dt, _moduleTables["MATERIAL"], _moduleTables["UPAH"], _moduleTables["ALAT"], _moduleTables.ContainsKey("REGIONS") ? _moduleTables["REGIONS"] : null!))
                 {
                     if (f.ShowDialog() == DialogResult.OK)
                     {

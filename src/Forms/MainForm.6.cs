@@ -79,7 +79,7 @@ public partial class MainForm : Form
                 _moduleTables["MATERIAL"],
                 _moduleTables["UPAH"],
                 _moduleTables["ALAT"],
-                _moduleTables["REGIONS"],
+                _moduleTables.ContainsKey("REGIONS") ? _moduleTables["REGIONS"] : null!,
                 selectedRow))
             {
                 if (frmAnalisa.ShowDialog() == DialogResult.OK)

@@ -255,7 +255,7 @@ decimal total = 0;
 // heading row, one row per item and one subtotal row. For divisions of 3 and 2 items starting at
 // row 9, the rows are heading 9, items 10–12, subtotal 13, heading 14, items 15–16 and subtotal
 // 17.
-foreach (var grupDivisi in data.AsEnumerable().GroupBy(row => row["Divisi"]?.ToString() ?? "Tanpa Divisi"))
+foreach (var grupDivisi in data.AsEnumerable().GroupBy(row => row["Divisi"] as string ?? "Tanpa Divisi"))
 {
     ws.Range(row, 1, row, 7).Merge();
     ws.Cell(row, 1).Value = grupDivisi.Key;
@@ -463,7 +463,7 @@ if (usedRange != null)
             using (XLWorkbook workbook = new XLWorkbook())
             {
 
-                var ws = workbook.Worksheets.Add("Data");
+                var ws = workbook.Worksheets.Add(sheetName);
 
                 for (int i = 0; i < dt.Columns.Count; i++)
                 {
@@ -561,12 +561,11 @@ if (usedRange != null)
                         totalBOQ += nilaiTotalBoq;
                     }
 
-                    // This recap always uses fixed rates of 10% profit, 5% contingency and 11%
-                    // PPN, not the _persenProfit, _persenContingency and _gunakanPPN settings read
-                    // in ExportBOQToExcel.
-                    decimal persenProfitExport = 10m;
-                    decimal persenContingencyExport = 5m;
-                    decimal persenPPNExport = 11m;
+                    // The recap uses the rates set for the BOQ, as ExportBOQToExcel does; PPN off
+                    // gives 0%.
+                    decimal persenProfitExport = _persenProfit;
+                    decimal persenContingencyExport = _persenContingency;
+                    decimal persenPPNExport = _gunakanPPN ? _persenPPN : 0m;
 
                     decimal profitExport;
                     decimal contingencyExport;
@@ -588,7 +587,7 @@ if (usedRange != null)
 
                     // These totals are written back to the form's BOQ fields on every export whose
                     // sheetName is "BOQ", so exporting a BOQ table replaces the stored totals with
-                    // those computed from this table at the fixed rates below.
+                    // those computed from this table at the rates above.
                     _boqTotalPekerjaan = totalBOQ;
                     _boqProfit = profitExport;
                     _boqContingency = contingencyExport;

@@ -171,7 +171,8 @@ namespace RABProApp.Forms
         private void BuatParameterBOQ()
         {
             // The panel is cleared even when the active menu is not BOQ, so other menus see it
-            // empty.
+            // empty. The old controls are disposed, which also takes them off the panel.
+            for (int i = panelDynamicInput.Controls.Count - 1; i >= 0; i--) panelDynamicInput.Controls[i].Dispose();
             panelDynamicInput.Controls.Clear();
             if (_activeMenu != "BOQ") return;
 

@@ -212,7 +212,7 @@ namespace RABProApp.Services
                 // GroupBy keeps divisions in the order their first row appears, and rows inside
                 // each division keep table order. Rows of one division that are scattered in the
                 // DataTable are pulled together under one heading.
-                var groups = data.DataRab.Rows.Cast<DataRow>().GroupBy(r => r["Divisi"]?.ToString() ?? "Tanpa Divisi");
+                var groups = data.DataRab.Rows.Cast<DataRow>().GroupBy(r => r["Divisi"] as string ?? "Tanpa Divisi");
                 // Numbering runs on across all divisions and never restarts per division.
                 int no = 1;
 
@@ -430,7 +430,7 @@ namespace RABProApp.Services
                     header.Cell().Element(HeaderCellStyle).AlignRight().Text("Total Biaya (Rp)");
                 });
 
-                var groups = data.DataBoq.Rows.Cast<DataRow>().GroupBy(r => r["Divisi"]?.ToString() ?? "Tanpa Divisi");
+                var groups = data.DataBoq.Rows.Cast<DataRow>().GroupBy(r => r["Divisi"] as string ?? "Tanpa Divisi");
                 int no = 1;
 
                 foreach (var group in groups)

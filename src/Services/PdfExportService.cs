@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Text;
 using RABProApp.Models;
 
@@ -25,8 +26,9 @@ namespace RABProApp.Services
                 .text-center { text-align: center; } .text-right { text-align: right; }
             </style></head><body>
             <div class='kop'><div class='title'>CV KARYA CONTOH SEJAHTERA</div></div>
-            <h2>RENCANA ANGGARAN BIAYA (RAB) - .NET 10</h2>
-            <table><thead><tr><th>NO</th><th>KATEGORI</th><th>PEKERJAAN</th><th>VOL</th><th>SAT</th><th>HARGA</th><th>TOTAL</th></tr></thead><tbody>");
+            <h2>RENCANA ANGGARAN BIAYA (RAB) - .NET 10</h2>");
+            sb.Append($"<p>No. Dokumen: {WebUtility.HtmlEncode(noDokumen)}<br>Proyek: {WebUtility.HtmlEncode(namaProyek)}<br>Klien: {WebUtility.HtmlEncode(klien)}</p>");
+            sb.Append(@"<table><thead><tr><th>NO</th><th>KATEGORI</th><th>PEKERJAAN</th><th>VOL</th><th>SAT</th><th>HARGA</th><th>TOTAL</th></tr></thead><tbody>");
 
             decimal grandTotal = 0;
             int no = 1;
@@ -35,7 +37,7 @@ namespace RABProApp.Services
                 // The total adds the unrounded values, so it can differ from the sum of the
                 // rounded row amounts: rows of 1.4 and 1.4 show 1 and 1 but total 3.
                 grandTotal += item.TotalBiaya;
-                sb.Append($"<tr><td class='text-center'>{no++}</td><td>{item.Kategori}</td><td>{item.NamaPekerjaan}</td><td class='text-center'>{item.Volume:N2}</td><td class='text-center'>{item.Satuan}</td><td class='text-right'>{item.HargaSatuan:N0}</td><td class='text-right'>{item.TotalBiaya:N0}</td></tr>");
+                sb.Append($"<tr><td class='text-center'>{no++}</td><td>{WebUtility.HtmlEncode(item.Kategori)}</td><td>{WebUtility.HtmlEncode(item.NamaPekerjaan)}</td><td class='text-center'>{item.Volume:N2}</td><td class='text-center'>{WebUtility.HtmlEncode(item.Satuan)}</td><td class='text-right'>{item.HargaSatuan:N0}</td><td class='text-right'>{item.TotalBiaya:N0}</td></tr>");
             }
             // The colspan of 6 keeps the sum under TOTAL and must match the header's column count.
             sb.Append($"<tr><td colspan='6' class='text-right'><b>GRAND TOTAL</b></td><td class='text-right'><b>{grandTotal:N0}</b></td></tr></tbody></table></body></html>");

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using ClosedXML.Excel;
 using RABProApp.Forms;
@@ -67,13 +69,17 @@ namespace RABProApp.Tests
                     Pick(f, "cmbProvinsi", "Bali");
                     Ui.Get<ComboBox>(f, "cmbKategori").SelectedItem = "Material";
                     Pick(f, "cmbKabupatenKota", "Kabupaten Bangli");
-                    foreach (var (kategori, nama, koef) in new[] { ("Material", "Semen 50 Kg", "0"), ("Material", "Semen 50 Kg", "0,11"), ("Upah", "Pekerja Ahli", "0.1") })
+                    foreach (var (kategori, nama, koef) in new[] { ("Material", "Semen 50 Kg", "0"), ("Material", "Semen 50 Kg", "0,11"), ("Material", "Semen 50 Kg", "0,5"), ("Upah", "Pekerja Ahli", "0.1") })
                     {
                         Ui.Get<ComboBox>(f, "cmbKategori").SelectedItem = kategori;
                         Pick(f, "cmbKomponen", nama);
                         Ui.Get<TextBox>(f, "txtKoefisien").Text = koef;
                         Ui.Click(f, "Tambah");
                     }
+                    // A click on a cell of the second component selects its row for removal.
+                    var detail = Ui.Get<DataGridView>(f, "dgvDetail");
+                    detail.CurrentCell = detail.Rows[1].Cells[1];
+                    Ui.Click(f, "Hapus Komponen");
                     Ui.Click(f, "Simpan AHS");
                 }, Ui.Press("OK"), Ui.Press("OK")))
                 {
@@ -129,8 +135,10 @@ namespace RABProApp.Tests
                 Assert.Single(Analisa(main));
 
                 // "Excavator" is priced through its alias, and the saved name is the master row's, so an edit prices it again.
+                // Under an Indonesian culture a price with cents keeps its value.
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("id-ID");
                 Ui.Tables(main)["ALAT"].Rows.Add("A-1", "Excavator PC200", "jam", 450000m, "Bali", "Kabupaten Badung");
-                Ui.Tables(main)["UPAH"].Rows.Add("K-Kenek", "Kenek", "OH", 90000m, "Bali", "Kabupaten Badung");
+                Ui.Tables(main)["UPAH"].Rows.Add("K-Kenek", "Kenek", "OH", 90000.25m, "Bali", "Kabupaten Badung");
                 using (new Modals(f =>
                 {
                     Ui.Get<TextBox>(f, "txtKode").Text = "G-02";
@@ -140,6 +148,8 @@ namespace RABProApp.Tests
                     Ui.Click(f, "Generate & Simpan");
                 }, Ui.Press("OK")))
                     Ui.Click(main, "Generate");
+                decimal galian = 0.08m * 450000 + 0.1m * 120000 + 0.1m * 90000.25m;
+                Assert.Equal(galian, Analisa(main).Single(r => r["Kode AHS"].ToString() == "G-02")["Biaya Satuan AHS (Rp)"]);
                 var grid = Ui.Get<DataGridView>(main, "dgvMaster");
                 grid.CurrentCell = grid.Rows.Cast<DataGridViewRow>().Single(r => r.Cells["Kode AHS"].Value.ToString() == "G-02").Cells[0];
                 string[] detail = null!;
@@ -152,7 +162,7 @@ namespace RABProApp.Tests
                 Assert.Equal(new[] { "Peralatan Excavator PC200 450000", "Upah Pekerja Ahli 120000", "Upah Kenek 90000" }, detail);
                 // Generate AHS leaves Divisi empty, so the edit offers the first division instead of the code.
                 row = Analisa(main).Single(r => r["Kode AHS"].ToString() == "G-02");
-                Assert.Equal(new object[] { "PEKERJAAN PERSIAPAN", 0.08m * 450000 + 0.1m * 120000 + 0.1m * 90000 }, new[] { row["Divisi"], row["Biaya Satuan AHS (Rp)"] });
+                Assert.Equal(new object[] { "PEKERJAAN PERSIAPAN", galian }, new[] { row["Divisi"], row["Biaya Satuan AHS (Rp)"] });
             });
         }
 
@@ -231,11 +241,12 @@ namespace RABProApp.Tests
             string path = Path.Combine(Path.GetTempPath(), $"rab_{Guid.NewGuid():N}.html");
             PdfExportService.GenerateHtmlReport("RAB-001", "Rumah Contoh", "Bapak Budi", new List<Pekerjaan>
             {
-                new Pekerjaan { Kategori = "PEKERJAAN TANAH", NamaPekerjaan = "Galian Tanah", Volume = 10m, Satuan = "m³", HargaSatuan = 85000m },
+                new Pekerjaan { Kategori = "PEKERJAAN TANAH", NamaPekerjaan = "Galian <Tanah> & Urug", Volume = 10m, Satuan = "m³", HargaSatuan = 85000m },
                 new Pekerjaan { Kategori = "PEKERJAAN DINDING", NamaPekerjaan = "Pasangan Bata", Volume = 40m, Satuan = "m²", HargaSatuan = 125000m },
             }, path);
             string html = File.ReadAllText(path);
-            Assert.Contains("<td>Galian Tanah</td>", html);
+            Assert.Contains("<td>Galian &lt;Tanah&gt; &amp; Urug</td>", html);
+            Assert.Contains("No. Dokumen: RAB-001<br>Proyek: Rumah Contoh<br>Klien: Bapak Budi", html);
             Assert.Contains("<td>Pasangan Bata</td>", html);
             Assert.Contains($"<b>GRAND TOTAL</b></td><td class='text-right'><b>{5850000m:N0}</b>", html);
         }

@@ -87,14 +87,17 @@ public class ProjectAndDashboardTests
     {
         string big = Path.Combine(Path.GetTempPath(), "ProjectAndDashboard_big.png");
         File.WriteAllBytes(big, new byte[2 * 1024 * 1024 + 1]);
-        string logo = SmallLogo();
+        string logo = SmallLogo(), notAnImage = Path.Combine(Path.GetTempPath(), "ProjectAndDashboard_text.png");
+        File.WriteAllText(notAnImage, "bukan gambar");
         Ui.Sta(() =>
         {
             using var main = Ui.StartMain();
             Nav(main, "Profil");
-            using var m = EditProfile(main, "PT Bangun Jaya", 2, Ui.ChooseFile(big), Ui.Press("OK"), Ui.ChooseFile(logo), Ui.Press("OK"));
+            // A file that is no image is refused after a good logo, which stays.
+            using var m = EditProfile(main, "PT Bangun Jaya", 3, Ui.ChooseFile(big), Ui.Press("OK"), Ui.ChooseFile(logo), Ui.ChooseFile(notAnImage), Ui.Press("OK"), Ui.Press("OK"));
 
             Assert.Contains("terlalu besar", m.Texts[2]);
+            Assert.Contains("bukan gambar yang valid", m.Texts[5]);
             Assert.Contains("berhasil disimpan", m.Texts.Last());
             Assert.Equal("PT Bangun Jaya|☎ 022-123456", Ui.Get<Label>(main, "lblProfilNama").Text + "|" + Ui.Get<Label>(main, "lblProfilTelepon").Text);
             Assert.NotNull(Ui.Get<PictureBox>(main, "picProfilLogo").Image);
