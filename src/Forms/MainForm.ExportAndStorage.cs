@@ -135,324 +135,324 @@ namespace RABProApp.Forms
             }
         }
 
-private void ExportBOQToExcel()
-{
-    try
-    {
-        if (!_moduleTables.ContainsKey("BOQ"))
+        private void ExportBOQToExcel()
         {
-            MessageBox.Show(
-                "Data BOQ tidak ditemukan.",
-                "Export BOQ",
-                MessageBoxButtons.OK,
-                MessageBoxIcon.Warning
-            );
-            return;
-        }
-
-        DataTable data = FilterDataProyekAktif(_moduleTables["BOQ"]);
-
-        if (data == null || data.Rows.Count == 0)
-        {
-            MessageBox.Show(
-                "Data BOQ masih kosong.",
-                "Export BOQ",
-                MessageBoxButtons.OK,
-                MessageBoxIcon.Information
-            );
-            return;
-        }
-
-        using (SaveFileDialog sfd = new SaveFileDialog())
-        {
-            sfd.Title = "Simpan BOQ Excel";
-            sfd.Filter = "Excel Workbook (*.xlsx)|*.xlsx";
-            sfd.FileName = "BOQ_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".xlsx";
-            sfd.DefaultExt = "xlsx";
-            sfd.AddExtension = true;
-
-            if (sfd.ShowDialog(this) != DialogResult.OK)
-                return;
-
-            using (XLWorkbook workbook = new XLWorkbook())
+            try
             {
-                IXLWorksheet ws = workbook.Worksheets.Add("BOQ");
-
-                DataTable dtProyek =
-                    _moduleTables.ContainsKey("PROYEK")
-                        ? _moduleTables["PROYEK"]
-                        : null;
-
-                string kodeProyek = "";
-                string namaProyek = "";
-                string klien = "";
-                string lokasi = "";
-
-                if (dtProyek != null && dtProyek.Rows.Count > 0)
+                if (!_moduleTables.ContainsKey("BOQ"))
                 {
-                    // Project details come from the active project's row, or the first row when none matches.
-                    DataRow proyekAktif = AmbilProyekAktif() ?? dtProyek.Rows[0];
-
-                    if (dtProyek.Columns.Contains("Kode Proyek"))
-                        kodeProyek = proyekAktif["Kode Proyek"]?.ToString();
-
-                    if (dtProyek.Columns.Contains("Nama Proyek"))
-                        namaProyek = proyekAktif["Nama Proyek"]?.ToString();
-
-                    if (dtProyek.Columns.Contains("Klien / Pemilik"))
-                        klien = proyekAktif["Klien / Pemilik"]?.ToString();
-
-                    if (dtProyek.Columns.Contains("Lokasi"))
-                        lokasi = proyekAktif["Lokasi"]?.ToString();
+                    MessageBox.Show(
+                        "Data BOQ tidak ditemukan.",
+                        "Export BOQ",
+                        MessageBoxButtons.OK,
+                        MessageBoxIcon.Warning
+                    );
+                    return;
                 }
 
-                ws.Range("A1:G1").Merge();
-                ws.Cell("A1").Value = "BILL OF QUANTITIES (BOQ)";
-                ws.Cell("A1").Style.Font.Bold = true;
-                ws.Cell("A1").Style.Font.FontSize = 16;
-                ws.Cell("A1").Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
-                ws.Cell("A1").Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
-                ws.Row(1).Height = 28;
+                DataTable data = FilterDataProyekAktif(_moduleTables["BOQ"]);
 
-                ws.Cell("A3").Value = "Kode Proyek";
-                ws.Cell("B3").Value = kodeProyek;
-
-                ws.Cell("A4").Value = "Nama Proyek";
-                ws.Cell("B4").Value = namaProyek;
-
-                ws.Cell("A5").Value = "Klien / Pemilik";
-                ws.Cell("B5").Value = klien;
-
-                ws.Cell("A6").Value = "Lokasi";
-                ws.Cell("B6").Value = lokasi;
-
-                ws.Range("A3:A6").Style.Font.Bold = true;
-
-                int headerRow = 8;
-
-                ws.Cell(headerRow, 1).Value = "NO";
-                ws.Cell(headerRow, 2).Value = "DIVISI";
-                ws.Cell(headerRow, 3).Value = "URAIAN PEKERJAAN";
-                ws.Cell(headerRow, 4).Value = "VOLUME";
-                ws.Cell(headerRow, 5).Value = "SATUAN";
-                ws.Cell(headerRow, 6).Value = "HARGA SATUAN (Rp)";
-                ws.Cell(headerRow, 7).Value = "TOTAL BIAYA (Rp)";
-
-                IXLRange headerRange = ws.Range(headerRow, 1, headerRow, 7);
-
-                headerRange.Style.Font.Bold = true;
-                headerRange.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
-                headerRange.Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
-                headerRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
-                headerRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
-
-                int row = headerRow + 1;
-                int no = 1;
-
-decimal total = 0;
-
-// Divisions appear in the order their first row appears in the table. Each division takes one
-// heading row, one row per item and one subtotal row. For divisions of 3 and 2 items starting at
-// row 9, the rows are heading 9, items 10–12, subtotal 13, heading 14, items 15–16 and subtotal
-// 17.
-foreach (var grupDivisi in data.AsEnumerable().GroupBy(row => row["Divisi"] as string ?? "Tanpa Divisi"))
-{
-    ws.Range(row, 1, row, 7).Merge();
-    ws.Cell(row, 1).Value = grupDivisi.Key;
-    ws.Cell(row, 1).Style.Font.Bold = true;
-    ws.Cell(row, 1).Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
-
-    row++;
-
-    decimal subtotalDivisi = 0;
-
-    foreach (DataRow item in grupDivisi)
-    {
-        decimal volume = 0;
-        decimal harga = 0;
-        decimal totalItem = 0;
-
-        decimal.TryParse(item["Volume"]?.ToString(), out volume);
-        decimal.TryParse(item["Harga Satuan (Rp)"]?.ToString(), out harga);
-        decimal.TryParse(item["Total Biaya (Rp)"]?.ToString(), out totalItem);
-
-        // A stored total of zero, or one that fails to parse, is recomputed from volume × unit
-        // price, e.g. 12.5 × 80,000 = 1,000,000. Fields that fail to parse under the current
-        // culture count as 0.
-        if (totalItem == 0)
-        {
-            totalItem = volume * harga;
-        }
-
-        // Item numbering runs on across divisions and does not restart at 1 in each one.
-        ws.Cell(row, 1).Value = no++;
-        ws.Cell(row, 2).Value = grupDivisi.Key;
-        ws.Cell(row, 3).Value = item["Uraian Pekerjaan"]?.ToString();
-        ws.Cell(row, 4).Value = volume;
-        ws.Cell(row, 5).Value = item["Satuan"]?.ToString();
-        ws.Cell(row, 6).Value = harga;
-        ws.Cell(row, 7).Value = totalItem;
-
-        subtotalDivisi += totalItem;
-        total += totalItem;
-
-        row++;
-    }
-
-    ws.Range(row, 1, row, 6).Merge();
-
-    ws.Cell(row, 1).Value = "SUBTOTAL " + grupDivisi.Key;
-    ws.Cell(row, 1).Style.Font.Bold = true;
-
-    ws.Cell(row, 7).Value = subtotalDivisi;
-    ws.Cell(row, 7).Style.Font.Bold = true;
-
-    row++;
-}
-                // ==========================
-                // RINCIAN BIAYA
-                // ==========================
-
-                decimal persenProfitExport = _persenProfit;
-                decimal persenContingencyExport = _persenContingency;
-                // With PPN turned off the rate is 0, so the PPN line shows "PPN (0%)" and a zero
-                // amount.
-                decimal persenPPNExport = _gunakanPPN
-                    ? _persenPPN
-                    : 0;
-
-                decimal profitExport;
-                decimal contingencyExport;
-                decimal subtotalSebelumPPNExport;
-                decimal ppnExport;
-                decimal grandTotalExport;
-
-                HitungRekapBiaya(
-                    total,
-                    persenProfitExport,
-                    persenContingencyExport,
-                    persenPPNExport,
-                    out profitExport,
-                    out contingencyExport,
-                    out subtotalSebelumPPNExport,
-                    out ppnExport,
-                    out grandTotalExport
-                );
-
-                // This leaves one blank row after the last subtotal. In the example above, TOTAL
-                // PEKERJAAN lands on row 19 and GRAND TOTAL on row 24.
-                row++;
-
-                ws.Range(row, 1, row, 6).Merge();
-                ws.Cell(row, 1).Value = "TOTAL PEKERJAAN";
-                ws.Cell(row, 7).Value = total;
-                row++;
-
-                ws.Range(row, 1, row, 6).Merge();
-                // The label shows the rate rounded to a whole number, but the amounts use the
-                // exact rate.
-                ws.Cell(row, 1).Value =
-                    $"PROFIT ({persenProfitExport:0}%)";
-                ws.Cell(row, 7).Value = profitExport;
-                row++;
-
-                ws.Range(row, 1, row, 6).Merge();
-                ws.Cell(row, 1).Value =
-                    $"CONTINGENCY ({persenContingencyExport:0}%)";
-                ws.Cell(row, 7).Value = contingencyExport;
-                row++;
-
-                ws.Range(row, 1, row, 6).Merge();
-                ws.Cell(row, 1).Value = "SUBTOTAL SEBELUM PPN";
-                ws.Cell(row, 7).Value = subtotalSebelumPPNExport;
-
-                ws.Range(row, 1, row, 7)
-                    .Style.Font.Bold = true;
-
-                row++;
-
-                ws.Range(row, 1, row, 6).Merge();
-                ws.Cell(row, 1).Value =
-                    $"PPN ({persenPPNExport:0}%)";
-                ws.Cell(row, 7).Value = ppnExport;
-                row++;
-
-                ws.Range(row, 1, row, 6).Merge();
-                ws.Cell(row, 1).Value = "GRAND TOTAL";
-                ws.Cell(row, 7).Value = grandTotalExport;
-
-                ws.Range(row, 1, row, 7)
-                    .Style.Font.Bold = true;
-
-                // Format Rupiah tanpa desimal
-                ws.Range(headerRow + 1, 6, row, 7)
-                    .Style.NumberFormat.Format = "#,##0";
-
-                ws.Range(headerRow + 1, 6, row, 7)
-                    .Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Right;
-
-                IXLRange usedRange = ws.RangeUsed();
-
-if (usedRange != null)
-{
-    usedRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
-    usedRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
-}
-
-                ws.Column(1).Width = 7;
-                ws.Column(2).Width = 25;
-                ws.Column(3).Width = 40;
-                ws.Column(4).Width = 14;
-                ws.Column(5).Width = 12;
-                ws.Column(6).Width = 20;
-                ws.Column(7).Width = 22;
-
-                ws.PageSetup.PageOrientation = XLPageOrientation.Landscape;
-                ws.PageSetup.PaperSize = XLPaperSize.A4Paper;
-
-                ws.PageSetup.Margins.Left = 0.3;
-                ws.PageSetup.Margins.Right = 0.3;
-                ws.PageSetup.Margins.Top = 0.5;
-                ws.PageSetup.Margins.Bottom = 0.5;
-
-                // One page wide and any number of pages tall.
-                ws.PageSetup.FitToPages(1, 0);
-
-                // Fetched again after all cells are written, so the print area covers the finished
-                // sheet.
-                usedRange = ws.RangeUsed();
-
-                if (usedRange != null)
+                if (data == null || data.Rows.Count == 0)
                 {
-                    ws.PageSetup.PrintAreas.Add(
-                        usedRange.RangeAddress.ToString()
+                    MessageBox.Show(
+                        "Data BOQ masih kosong.",
+                        "Export BOQ",
+                        MessageBoxButtons.OK,
+                        MessageBoxIcon.Information
+                    );
+                    return;
+                }
+
+                using (SaveFileDialog sfd = new SaveFileDialog())
+                {
+                    sfd.Title = "Simpan BOQ Excel";
+                    sfd.Filter = "Excel Workbook (*.xlsx)|*.xlsx";
+                    sfd.FileName = "BOQ_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".xlsx";
+                    sfd.DefaultExt = "xlsx";
+                    sfd.AddExtension = true;
+
+                    if (sfd.ShowDialog(this) != DialogResult.OK)
+                        return;
+
+                    using (XLWorkbook workbook = new XLWorkbook())
+                    {
+                        IXLWorksheet ws = workbook.Worksheets.Add("BOQ");
+
+                        DataTable dtProyek =
+                            _moduleTables.ContainsKey("PROYEK")
+                                ? _moduleTables["PROYEK"]
+                                : null;
+
+                        string kodeProyek = "";
+                        string namaProyek = "";
+                        string klien = "";
+                        string lokasi = "";
+
+                        if (dtProyek != null && dtProyek.Rows.Count > 0)
+                        {
+                            // Project details come from the active project's row, or the first row when none matches.
+                            DataRow proyekAktif = AmbilProyekAktif() ?? dtProyek.Rows[0];
+
+                            if (dtProyek.Columns.Contains("Kode Proyek"))
+                                kodeProyek = proyekAktif["Kode Proyek"]?.ToString();
+
+                            if (dtProyek.Columns.Contains("Nama Proyek"))
+                                namaProyek = proyekAktif["Nama Proyek"]?.ToString();
+
+                            if (dtProyek.Columns.Contains("Klien / Pemilik"))
+                                klien = proyekAktif["Klien / Pemilik"]?.ToString();
+
+                            if (dtProyek.Columns.Contains("Lokasi"))
+                                lokasi = proyekAktif["Lokasi"]?.ToString();
+                        }
+
+                        ws.Range("A1:G1").Merge();
+                        ws.Cell("A1").Value = "BILL OF QUANTITIES (BOQ)";
+                        ws.Cell("A1").Style.Font.Bold = true;
+                        ws.Cell("A1").Style.Font.FontSize = 16;
+                        ws.Cell("A1").Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                        ws.Cell("A1").Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
+                        ws.Row(1).Height = 28;
+
+                        ws.Cell("A3").Value = "Kode Proyek";
+                        ws.Cell("B3").Value = kodeProyek;
+
+                        ws.Cell("A4").Value = "Nama Proyek";
+                        ws.Cell("B4").Value = namaProyek;
+
+                        ws.Cell("A5").Value = "Klien / Pemilik";
+                        ws.Cell("B5").Value = klien;
+
+                        ws.Cell("A6").Value = "Lokasi";
+                        ws.Cell("B6").Value = lokasi;
+
+                        ws.Range("A3:A6").Style.Font.Bold = true;
+
+                        int headerRow = 8;
+
+                        ws.Cell(headerRow, 1).Value = "NO";
+                        ws.Cell(headerRow, 2).Value = "DIVISI";
+                        ws.Cell(headerRow, 3).Value = "URAIAN PEKERJAAN";
+                        ws.Cell(headerRow, 4).Value = "VOLUME";
+                        ws.Cell(headerRow, 5).Value = "SATUAN";
+                        ws.Cell(headerRow, 6).Value = "HARGA SATUAN (Rp)";
+                        ws.Cell(headerRow, 7).Value = "TOTAL BIAYA (Rp)";
+
+                        IXLRange headerRange = ws.Range(headerRow, 1, headerRow, 7);
+
+                        headerRange.Style.Font.Bold = true;
+                        headerRange.Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+                        headerRange.Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
+                        headerRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                        headerRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+
+                        int row = headerRow + 1;
+                        int no = 1;
+
+                        decimal total = 0;
+
+                        // Divisions appear in the order their first row appears in the table. Each division takes one
+                        // heading row, one row per item and one subtotal row. For divisions of 3 and 2 items starting at
+                        // row 9, the rows are heading 9, items 10–12, subtotal 13, heading 14, items 15–16 and subtotal
+                        // 17.
+                        foreach (var grupDivisi in data.AsEnumerable().GroupBy(r => r["Divisi"] as string ?? "Tanpa Divisi"))
+                        {
+                            ws.Range(row, 1, row, 7).Merge();
+                            ws.Cell(row, 1).Value = grupDivisi.Key;
+                            ws.Cell(row, 1).Style.Font.Bold = true;
+                            ws.Cell(row, 1).Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+
+                            row++;
+
+                            decimal subtotalDivisi = 0;
+
+                            foreach (DataRow item in grupDivisi)
+                            {
+                                decimal volume = 0;
+                                decimal harga = 0;
+                                decimal totalItem = 0;
+
+                                decimal.TryParse(item["Volume"]?.ToString(), out volume);
+                                decimal.TryParse(item["Harga Satuan (Rp)"]?.ToString(), out harga);
+                                decimal.TryParse(item["Total Biaya (Rp)"]?.ToString(), out totalItem);
+
+                                // A stored total of zero, or one that fails to parse, is recomputed from volume × unit
+                                // price, e.g. 12.5 × 80,000 = 1,000,000. Fields that fail to parse under the current
+                                // culture count as 0.
+                                if (totalItem == 0)
+                                {
+                                    totalItem = volume * harga;
+                                }
+
+                                // Item numbering runs on across divisions and does not restart at 1 in each one.
+                                ws.Cell(row, 1).Value = no++;
+                                ws.Cell(row, 2).Value = grupDivisi.Key;
+                                ws.Cell(row, 3).Value = item["Uraian Pekerjaan"]?.ToString();
+                                ws.Cell(row, 4).Value = volume;
+                                ws.Cell(row, 5).Value = item["Satuan"]?.ToString();
+                                ws.Cell(row, 6).Value = harga;
+                                ws.Cell(row, 7).Value = totalItem;
+
+                                subtotalDivisi += totalItem;
+                                total += totalItem;
+
+                                row++;
+                            }
+
+                            ws.Range(row, 1, row, 6).Merge();
+
+                            ws.Cell(row, 1).Value = "SUBTOTAL " + grupDivisi.Key;
+                            ws.Cell(row, 1).Style.Font.Bold = true;
+
+                            ws.Cell(row, 7).Value = subtotalDivisi;
+                            ws.Cell(row, 7).Style.Font.Bold = true;
+
+                            row++;
+                        }
+                        // ==========================
+                        // RINCIAN BIAYA
+                        // ==========================
+
+                        decimal persenProfitExport = _persenProfit;
+                        decimal persenContingencyExport = _persenContingency;
+                        // With PPN turned off the rate is 0, so the PPN line shows "PPN (0%)" and a zero
+                        // amount.
+                        decimal persenPPNExport = _gunakanPPN
+                            ? _persenPPN
+                            : 0;
+
+                        decimal profitExport;
+                        decimal contingencyExport;
+                        decimal subtotalSebelumPPNExport;
+                        decimal ppnExport;
+                        decimal grandTotalExport;
+
+                        HitungRekapBiaya(
+                            total,
+                            persenProfitExport,
+                            persenContingencyExport,
+                            persenPPNExport,
+                            out profitExport,
+                            out contingencyExport,
+                            out subtotalSebelumPPNExport,
+                            out ppnExport,
+                            out grandTotalExport
+                        );
+
+                        // This leaves one blank row after the last subtotal. In the example above, TOTAL
+                        // PEKERJAAN lands on row 19 and GRAND TOTAL on row 24.
+                        row++;
+
+                        ws.Range(row, 1, row, 6).Merge();
+                        ws.Cell(row, 1).Value = "TOTAL PEKERJAAN";
+                        ws.Cell(row, 7).Value = total;
+                        row++;
+
+                        ws.Range(row, 1, row, 6).Merge();
+                        // The label shows the rate rounded to a whole number, but the amounts use the
+                        // exact rate.
+                        ws.Cell(row, 1).Value =
+                            $"PROFIT ({persenProfitExport:0}%)";
+                        ws.Cell(row, 7).Value = profitExport;
+                        row++;
+
+                        ws.Range(row, 1, row, 6).Merge();
+                        ws.Cell(row, 1).Value =
+                            $"CONTINGENCY ({persenContingencyExport:0}%)";
+                        ws.Cell(row, 7).Value = contingencyExport;
+                        row++;
+
+                        ws.Range(row, 1, row, 6).Merge();
+                        ws.Cell(row, 1).Value = "SUBTOTAL SEBELUM PPN";
+                        ws.Cell(row, 7).Value = subtotalSebelumPPNExport;
+
+                        ws.Range(row, 1, row, 7)
+                            .Style.Font.Bold = true;
+
+                        row++;
+
+                        ws.Range(row, 1, row, 6).Merge();
+                        ws.Cell(row, 1).Value =
+                            $"PPN ({persenPPNExport:0}%)";
+                        ws.Cell(row, 7).Value = ppnExport;
+                        row++;
+
+                        ws.Range(row, 1, row, 6).Merge();
+                        ws.Cell(row, 1).Value = "GRAND TOTAL";
+                        ws.Cell(row, 7).Value = grandTotalExport;
+
+                        ws.Range(row, 1, row, 7)
+                            .Style.Font.Bold = true;
+
+                        // Format Rupiah tanpa desimal
+                        ws.Range(headerRow + 1, 6, row, 7)
+                            .Style.NumberFormat.Format = "#,##0";
+
+                        ws.Range(headerRow + 1, 6, row, 7)
+                            .Style.Alignment.Horizontal = XLAlignmentHorizontalValues.Right;
+
+                        IXLRange usedRange = ws.RangeUsed();
+
+                        if (usedRange != null)
+                        {
+                            usedRange.Style.Border.OutsideBorder = XLBorderStyleValues.Thin;
+                            usedRange.Style.Border.InsideBorder = XLBorderStyleValues.Thin;
+                        }
+
+                        ws.Column(1).Width = 7;
+                        ws.Column(2).Width = 25;
+                        ws.Column(3).Width = 40;
+                        ws.Column(4).Width = 14;
+                        ws.Column(5).Width = 12;
+                        ws.Column(6).Width = 20;
+                        ws.Column(7).Width = 22;
+
+                        ws.PageSetup.PageOrientation = XLPageOrientation.Landscape;
+                        ws.PageSetup.PaperSize = XLPaperSize.A4Paper;
+
+                        ws.PageSetup.Margins.Left = 0.3;
+                        ws.PageSetup.Margins.Right = 0.3;
+                        ws.PageSetup.Margins.Top = 0.5;
+                        ws.PageSetup.Margins.Bottom = 0.5;
+
+                        // One page wide and any number of pages tall.
+                        ws.PageSetup.FitToPages(1, 0);
+
+                        // Fetched again after all cells are written, so the print area covers the finished
+                        // sheet.
+                        usedRange = ws.RangeUsed();
+
+                        if (usedRange != null)
+                        {
+                            ws.PageSetup.PrintAreas.Add(
+                                usedRange.RangeAddress.ToString()
+                            );
+                        }
+
+                        // Keeps rows 1–8 in view: the title, the project details and the column headings.
+                        ws.SheetView.FreezeRows(headerRow);
+
+                        workbook.SaveAs(sfd.FileName);
+                    }
+
+                    MessageBox.Show(
+                        "BOQ berhasil diekspor ke Excel.\n\n" + sfd.FileName,
+                        "Export BOQ Berhasil",
+                        MessageBoxButtons.OK,
+                        MessageBoxIcon.Information
                     );
                 }
-
-                // Keeps rows 1–8 in view: the title, the project details and the column headings.
-                ws.SheetView.FreezeRows(headerRow);
-
-                workbook.SaveAs(sfd.FileName);
             }
-
-            MessageBox.Show(
-                "BOQ berhasil diekspor ke Excel.\n\n" + sfd.FileName,
-                "Export BOQ Berhasil",
-                MessageBoxButtons.OK,
-                MessageBoxIcon.Information
-            );
+            catch (Exception ex)
+            {
+                MessageBox.Show(
+                    "Gagal export BOQ:\n\n" + ex.Message,
+                    "Export BOQ",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Error
+                );
+            }
         }
-    }
-    catch (Exception ex)
-    {
-        MessageBox.Show(
-            "Gagal export BOQ:\n\n" + ex.Message,
-            "Export BOQ",
-            MessageBoxButtons.OK,
-            MessageBoxIcon.Error
-        );
-    }
-}
         /// <summary>
         /// This method has no catch of its own, so conversion or save errors go to the caller. The
         /// success message appears only after SaveAs has returned.
