@@ -23,9 +23,9 @@ namespace RABProApp.Forms
         private Button btnSimpan;
         private IContainer? components;
 
-        public FormAnalisaModal(DataTable a, DataTable m, DataTable u, DataTable p, DataTable regions, DataRow? editRow = null)
+        public FormAnalisaModal(DataTable analisa, DataTable material, DataTable upah, DataTable peralatan, DataTable regions, DataRow? editRow = null)
         {
-            _dtAnalisa = a; _dtMaterial = m; _dtUpah = u; _dtPeralatan = p; _dtRegions = regions; _editRow = editRow;
+            _dtAnalisa = analisa; _dtMaterial = material; _dtUpah = upah; _dtPeralatan = peralatan; _dtRegions = regions; _editRow = editRow;
             // The detail table must exist before Build binds the grid to it, and the controls must
             // exist before the edit data fills them.
             InitDetailTable(); Build(); LoadEditData();
@@ -105,10 +105,10 @@ namespace RABProApp.Forms
 
         private void LoadKab()
         {
-            cmbKabupatenKota.Items.Clear(); if (!(cmbProvinsi.SelectedItem is DataRow pr)) return; int id = Convert.ToInt32(pr["Id"]);
+            cmbKabupatenKota.Items.Clear(); if (!(cmbProvinsi.SelectedItem is DataRow provinsiRow)) return; int provinsiId = Convert.ToInt32(provinsiRow["Id"]);
             // Only active kabupaten whose ParentId equals the selected province Id are listed.
             // Rows with a null ParentId are excluded.
-            foreach (var r in _dtRegions.AsEnumerable().Where(r => r["Level"]?.ToString() == "KABUPATEN_KOTA" && r["ParentId"] != DBNull.Value && Convert.ToInt32(r["ParentId"]) == id && r["IsActive"] != DBNull.Value && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString())) cmbKabupatenKota.Items.Add(r);
+            foreach (var r in _dtRegions.AsEnumerable().Where(r => r["Level"]?.ToString() == "KABUPATEN_KOTA" && r["ParentId"] != DBNull.Value && Convert.ToInt32(r["ParentId"]) == provinsiId && r["IsActive"] != DBNull.Value && Convert.ToBoolean(r["IsActive"])).OrderBy(r => r["Name"].ToString())) cmbKabupatenKota.Items.Add(r);
             // Selecting the first kabupaten reloads the components through its change handler.
             if (cmbKabupatenKota.Items.Count > 0) cmbKabupatenKota.SelectedIndex = 0; else LoadComponents();
         }
@@ -123,19 +123,19 @@ namespace RABProApp.Forms
             // Unbinding first means an early return leaves an empty list rather than components
             // from the previous category or region.
             cmbKomponen.DataSource = null;
-            if (cmbKategori.SelectedItem == null || !(cmbProvinsi.SelectedItem is DataRow pr) || !(cmbKabupatenKota.SelectedItem is DataRow kr)) return;
+            if (cmbKategori.SelectedItem == null || !(cmbProvinsi.SelectedItem is DataRow provinsiRow) || !(cmbKabupatenKota.SelectedItem is DataRow kabupatenRow)) return;
             var dt = Source(cmbKategori.Text);
             if (dt == null) return;
-            string prov = pr["Name"].ToString()!, kab = kr["Name"].ToString()!;
+            string prov = provinsiRow["Name"].ToString()!, kab = kabupatenRow["Name"].ToString()!;
             // Rows with a blank Provinsi or Kabupaten/Kota match every region. Here names are
             // compared exactly, while Find compares them ignoring case.
-            var arr = dt.AsEnumerable().Where(r => (r["Provinsi"]?.ToString() == prov || string.IsNullOrWhiteSpace(r["Provinsi"]?.ToString())) && (r["Kabupaten/Kota"]?.ToString() == kab || string.IsNullOrWhiteSpace(r["Kabupaten/Kota"]?.ToString()))).ToList();
-            if (arr.Count == 0) { MessageBox.Show("Tidak ada data komponen pada wilayah terpilih.", "Filter AHS", MessageBoxButtons.OK, MessageBoxIcon.Information); return; }
+            var komponenRows = dt.AsEnumerable().Where(r => (r["Provinsi"]?.ToString() == prov || string.IsNullOrWhiteSpace(r["Provinsi"]?.ToString())) && (r["Kabupaten/Kota"]?.ToString() == kab || string.IsNullOrWhiteSpace(r["Kabupaten/Kota"]?.ToString()))).ToList();
+            if (komponenRows.Count == 0) { MessageBox.Show("Tidak ada data komponen pada wilayah terpilih.", "Filter AHS", MessageBoxButtons.OK, MessageBoxIcon.Information); return; }
             // CopyToDataTable throws on an empty sequence, which is why the empty case returns
             // before reaching it.
-            var list = arr.CopyToDataTable().DefaultView;
+            var komponenView = komponenRows.CopyToDataTable().DefaultView;
             cmbKomponen.DisplayMember = dt.Columns.Contains("Nama Material") ? "Nama Material" : dt.Columns.Contains("Jenis Pekerja") ? "Jenis Pekerja" : dt.Columns.Contains("Nama Peralatan") ? "Nama Peralatan" : dt.Columns[1].ColumnName;
-            cmbKomponen.DataSource = list;
+            cmbKomponen.DataSource = komponenView;
         }
         /// <summary>
         /// Takes the first column, in table order, whose name contains "Harga" or "Tarif" in any
@@ -148,10 +148,10 @@ namespace RABProApp.Forms
             if (!(cmbKomponen.SelectedItem is DataRowView v)) return;
             // A comma is read as a decimal point, so "0,25" and "0.25" both give 0.25. Zero and
             // negative coefficients are rejected.
-            if (!double.TryParse(txtKoefisien.Text.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out double kf) || kf <= 0) { MessageBox.Show("Koefisien harus lebih besar dari 0."); return; }
+            if (!double.TryParse(txtKoefisien.Text.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out double koef) || koef <= 0) { MessageBox.Show("Koefisien harus lebih besar dari 0."); return; }
             // Column 1 of every component table is taken as the component name. Find matches on
             // the same column, so the stored names and the lookup stay in step.
-            var row = DtDetailTemp.NewRow(); row["Kategori"] = cmbKategori.Text; row["Nama Komponen"] = v.Row[1].ToString(); row["Koefisien"] = kf; row["Harga Satuan (Rp)"] = Price(v.Row); DtDetailTemp.Rows.Add(row); Hitung();
+            var row = DtDetailTemp.NewRow(); row["Kategori"] = cmbKategori.Text; row["Nama Komponen"] = v.Row[1].ToString(); row["Koefisien"] = koef; row["Harga Satuan (Rp)"] = Price(v.Row); DtDetailTemp.Rows.Add(row); Hitung();
         }
         private void Hitung() { lblTotalBiaya.Text = DtDetailTemp.AsEnumerable().Sum(r => r.Field<decimal>("Subtotal (Rp)")).ToString("N0"); }
 
@@ -175,7 +175,7 @@ namespace RABProApp.Forms
             // example, "Semen (PC) (0,25)" gives the name "Semen (PC)" and the coefficient 0.25.
             // Entries with no name, no brackets or an unreadable coefficient are skipped.
             foreach (var p in Val(3, "Koefisien / Komponen", "Komponen").Split(new[] { " + " }, StringSplitOptions.RemoveEmptyEntries))
-            { int li = p.LastIndexOf('('), ri = p.LastIndexOf(')'); if (li > 0 && ri > li) { string nm = p[..li].Trim(); string cs = p[(li + 1)..ri]; if (double.TryParse(cs.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out var kv)) { string kat = "Material"; decimal price = Find(nm, ref kat); var nr = DtDetailTemp.NewRow(); nr["Kategori"] = kat; nr["Nama Komponen"] = nm; nr["Koefisien"] = kv; nr["Harga Satuan (Rp)"] = price; DtDetailTemp.Rows.Add(nr); } } }
+            { int kurungBuka = p.LastIndexOf('('), kurungTutup = p.LastIndexOf(')'); if (kurungBuka > 0 && kurungTutup > kurungBuka) { string nama = p[..kurungBuka].Trim(); string koefText = p[(kurungBuka + 1)..kurungTutup]; if (double.TryParse(koefText.Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out var koef)) { string kat = "Material"; decimal price = Find(nama, ref kat); var detailRow = DtDetailTemp.NewRow(); detailRow["Kategori"] = kat; detailRow["Nama Komponen"] = nama; detailRow["Koefisien"] = koef; detailRow["Harga Satuan (Rp)"] = price; DtDetailTemp.Rows.Add(detailRow); } } }
             Hitung();
         }
         private string Val(int idx, params string[] names)
@@ -195,14 +195,14 @@ namespace RABProApp.Forms
         }
         private void Save(object? s, EventArgs e)
         {
-            if (!(cmbProvinsi.SelectedItem is DataRow pr) || !(cmbKabupatenKota.SelectedItem is DataRow kr)) { MessageBox.Show("Provinsi dan Kabupaten/Kota wajib dipilih."); return; }
+            if (!(cmbProvinsi.SelectedItem is DataRow provinsiRow) || !(cmbKabupatenKota.SelectedItem is DataRow kabupatenRow)) { MessageBox.Show("Provinsi dan Kabupaten/Kota wajib dipilih."); return; }
             // The total is summed again from the rows because the label is rounded to whole rupiah
             // by N0.
             decimal total = DtDetailTemp.AsEnumerable().Sum(r => r.Field<decimal>("Subtotal (Rp)")); StringBuilder comp = new();
             foreach (DataRow r in DtDetailTemp.Rows) { if (comp.Length > 0) comp.Append(" + "); comp.Append($"{r["Nama Komponen"]} ({r["Koefisien"]})"); }
             // When editing, the existing row is overwritten in place. A new row comes from NewRow
             // and is not added to _dtAnalisa here.
-            ResultRow = _editRow ?? _dtAnalisa.NewRow(); Set(ResultRow, comp.ToString(), total, pr["Name"].ToString()!, kr["Name"].ToString()!); DialogResult = DialogResult.OK;
+            ResultRow = _editRow ?? _dtAnalisa.NewRow(); Set(ResultRow, comp.ToString(), total, provinsiRow["Name"].ToString()!, kabupatenRow["Name"].ToString()!); DialogResult = DialogResult.OK;
         }
         private void Set(DataRow r, string comp, decimal total, string prov, string kab)
         {

@@ -345,12 +345,12 @@ public partial class MainForm : Form
 
         panelDashboard.Resize += (s, e) =>
         {
-            int rightMargin = panelDashboard.ClientSize.Width;
+            int clientWidth = panelDashboard.ClientSize.Width;
             int h = panelDashboard.ClientSize.Height;
 
             int pad = 16;
             int gap = 16;
-            int contentWidth = rightMargin - pad * 2;
+            int contentWidth = clientWidth - pad * 2;
 
             // Safety minimum. Jika form terlalu kecil, card tetap tidak dipaksa terlalu sempit.
             if (contentWidth < 500)

@@ -108,14 +108,14 @@ public partial class MainForm : Form
                 return;
             }
 
-            string wilayahMaterialAktif;
-            string wilayahUpahAktif;
+            string provinsiProyek;
+            string kabkotaProyek;
 
             // Editing RAB needs both region values of the active project; if either is missing the
             // edit stops here.
             bool wilayahAktifValid = AmbilWilayahProyekAktif(
-                out wilayahMaterialAktif,
-                out wilayahUpahAktif);
+                out provinsiProyek,
+                out kabkotaProyek);
 
             if (!wilayahAktifValid)
             {
@@ -131,8 +131,8 @@ public partial class MainForm : Form
             using (FormRABModal frmRAB = new FormRABModal(
                 currentTable,
                 _moduleTables["ANALISA"],
-                wilayahMaterialAktif,
-                wilayahUpahAktif,
+                provinsiProyek,
+                kabkotaProyek,
                 selectedRow))
             {
                 if (frmRAB.ShowDialog() == DialogResult.OK)

@@ -120,9 +120,9 @@ public partial class MainForm : Form
 
                 // The key joins code, province and regency with '|'. It is upper-cased and the set
                 // also ignores case, so "a01|Jawa" and "A01|JAWA" are duplicates.
-                string region = $"{values[0]}|{values[idxProv]}|{values[idxKab]}".ToUpperInvariant();
+                string key = $"{values[0]}|{values[idxProv]}|{values[idxKab]}".ToUpperInvariant();
 
-                if (!seen.Add(region))
+                if (!seen.Add(key))
                     throw new Exception($"Baris {r}: kode '{values[0]}' untuk lokasi '{values[idxProv]} - {values[idxKab]}' duplikat di dalam file.");
 
                 rows.Add(values);
@@ -176,16 +176,16 @@ public partial class MainForm : Form
                     continue;
                 }
 
-                DataRow row2 = dt.NewRow();
+                DataRow newRow = dt.NewRow();
 
                 for (int c = 0; c < headers.Length; c++)
                 {
-                    row2[headers[c]] = dt.Columns[headers[c]].DataType == typeof(decimal)
+                    newRow[headers[c]] = dt.Columns[headers[c]].DataType == typeof(decimal)
                         ? Convert.ToDecimal(incoming[c])
                         : incoming[c];
                 }
 
-                dt.Rows.Add(row2);
+                dt.Rows.Add(newRow);
                 added++;
             }
 

@@ -448,12 +448,12 @@ namespace RABProApp.Services
                         if (total == 0) total = vol * harga;
                         subtotal += total;
 
-                        table.Cell().Element(CellStyle2).Text((no++).ToString());
-                        table.Cell().Element(CellStyle2).Text(row["Uraian Pekerjaan"]?.ToString() ?? "");
-                        table.Cell().Element(CellStyle2).AlignRight().Text(vol.ToString("N2"));
-                        table.Cell().Element(CellStyle2).AlignCenter().Text(row["Satuan"]?.ToString() ?? "");
-                        table.Cell().Element(CellStyle2).AlignRight().Text(harga.ToString("N0"));
-                        table.Cell().Element(CellStyle2).AlignRight().Text(total.ToString("N0"));
+                        table.Cell().Element(CellStyleBoq).Text((no++).ToString());
+                        table.Cell().Element(CellStyleBoq).Text(row["Uraian Pekerjaan"]?.ToString() ?? "");
+                        table.Cell().Element(CellStyleBoq).AlignRight().Text(vol.ToString("N2"));
+                        table.Cell().Element(CellStyleBoq).AlignCenter().Text(row["Satuan"]?.ToString() ?? "");
+                        table.Cell().Element(CellStyleBoq).AlignRight().Text(harga.ToString("N0"));
+                        table.Cell().Element(CellStyleBoq).AlignRight().Text(total.ToString("N0"));
                     }
 
                     table.Cell().ColumnSpan(5).AlignRight().PaddingRight(4).Text("SUBTOTAL " + group.Key).Bold();
@@ -656,8 +656,8 @@ namespace RABProApp.Services
             for (int i = 0; i < count; i++)
             {
                 DataRow row = data.Rows[i];
-                decimal.TryParse(row["Rencana Kumulatif (%)"]?.ToString(), out decimal r);
-                decimal.TryParse(row["Realisasi Kumulatif (%)"]?.ToString(), out decimal re);
+                decimal.TryParse(row["Rencana Kumulatif (%)"]?.ToString(), out decimal rencanaPersen);
+                decimal.TryParse(row["Realisasi Kumulatif (%)"]?.ToString(), out decimal realisasiPersen);
 
                 // X spreads weeks evenly over the 1000-px plot starting at x = 70. With 5 rows,
                 // row 2 lands at 70 + 0.5 × 1000 = 570. A single row goes to the right edge,
@@ -666,11 +666,11 @@ namespace RABProApp.Services
                 // Percentages are clamped to 0..100 before mapping, so out-of-range data sits on
                 // the border instead of leaving the plot. Y is 35 + 340 − p/100 × 340: 0% → 375,
                 // 50% → 205, 100% → 35.
-                float yr = 35 + height - (float)Math.Max(0, Math.Min(100, r)) / 100f * height;
-                float yrl = 35 + height - (float)Math.Max(0, Math.Min(100, re)) / 100f * height;
+                float yRencana = 35 + height - (float)Math.Max(0, Math.Min(100, rencanaPersen)) / 100f * height;
+                float yRealisasi = 35 + height - (float)Math.Max(0, Math.Min(100, realisasiPersen)) / 100f * height;
 
-                rencana[i] = new System.Drawing.PointF(x, yr);
-                realisasi[i] = new System.Drawing.PointF(x, yrl);
+                rencana[i] = new System.Drawing.PointF(x, yRencana);
+                realisasi[i] = new System.Drawing.PointF(x, yRealisasi);
             }
 
             // DrawLines needs at least two points, so a single week is drawn as a small circle
@@ -719,7 +719,7 @@ namespace RABProApp.Services
         private static IContainer HeaderCellStyle(IContainer c) =>
             c.DefaultTextStyle(x => x.Bold().FontColor(Colors.White)).Background(Colors.Blue.Darken3).Padding(4);
 
-        private static IContainer CellStyle2(IContainer c) =>
+        private static IContainer CellStyleBoq(IContainer c) =>
             c.BorderBottom(0.5f).BorderColor(Colors.Grey.Lighten2).PaddingVertical(3).PaddingHorizontal(4);
     }
 }
