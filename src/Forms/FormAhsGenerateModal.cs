@@ -528,8 +528,7 @@ namespace RABProApp.Forms
             {
                 double koef = ToDouble(row["Koefisien"]);
                 decimal harga = ToDecimal(row["Harga Satuan (Rp)"]);
-                decimal subtotal = (decimal)koef * harga;
-                total += subtotal;
+                total += (decimal)koef * harga;
             }
             lblTotal.Text = total.ToString("N0", new System.Globalization.CultureInfo("id-ID"));
         }

@@ -131,7 +131,7 @@ namespace RABProApp.Forms
             dgvMingguan = new DataGridView
             {
                 Dock                  = DockStyle.Fill,
-                BackgroundColor       = Color.FromArgb(30, 41, 59),
+                BackgroundColor       = WarnaLatar,
                 BorderStyle           = BorderStyle.None,
                 AllowUserToAddRows    = false,
                 AllowUserToDeleteRows = false,

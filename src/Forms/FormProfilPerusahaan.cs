@@ -70,8 +70,7 @@ namespace RABProApp.Forms
             // ── Identitas perusahaan ──
             txtNamaPerusahaan = TambahField("Nama Perusahaan", 60, 20, 530);
 
-            Label lblAlamat = BuatLabel("Alamat", 110, 20);
-            Controls.Add(lblAlamat);
+            Controls.Add(BuatLabel("Alamat", 110, 20));
             txtAlamat = new TextBox
             {
                 Location = new Point(20, 133), Width = 530, Height = 50,
@@ -84,8 +83,7 @@ namespace RABProApp.Forms
             txtEmail = TambahField("Email", 195, 300, 250);
 
             // ── Logo ──
-            Label lblLogo = BuatLabel("Logo Perusahaan", 245, 20);
-            Controls.Add(lblLogo);
+            Controls.Add(BuatLabel("Logo Perusahaan", 245, 20));
 
             picLogo = new PictureBox
             {

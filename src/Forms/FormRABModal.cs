@@ -86,7 +86,7 @@ namespace RABProApp.Forms
                 BackColor = Color.Transparent
             };
 
-            // 1. Pilihan Nama Divisi
+            // Pilihan Nama Divisi
             Label lblDivisi = CreateLabel("Nama Divisi Pekerjaan:", 20, 55);
             cmbDivisi = new ComboBox
             {
@@ -113,9 +113,9 @@ namespace RABProApp.Forms
             // When there is no district, only the province is shown, without the arrow.
             txtProyekLoc.Text = string.IsNullOrWhiteSpace(_kabupatenProyek) ? _provinsiProyek : $"{_provinsiProyek} → {_kabupatenProyek}";
             txtProyekLoc.ForeColor = Color.FromArgb(203, 213, 225);
-            txtProyekLoc.BackColor = Color.FromArgb(71, 85, 105); // Slate 600
+            txtProyekLoc.BackColor = ColorBorder;
 
-            // 2. Pilihan Kode AHS (Filter Otomatis Provinsi & Kabupaten/Kota)
+            // Pilihan Kode AHS (Filter Otomatis Provinsi & Kabupaten/Kota)
             Label lblAHS = CreateLabel("Pilih Kode AHS (sesuai wilayah):", 20, 185);
             cmbAHS = new ComboBox
             {
@@ -129,11 +129,11 @@ namespace RABProApp.Forms
                 FlatStyle = FlatStyle.Flat
             };
 
-            // 3. Uraian Pekerjaan
+            // Uraian Pekerjaan
             Label lblUraian = CreateLabel("Uraian Pekerjaan (Otomatis AHS):", 20, 250);
             txtUraian = CreateTextBox(20, 272, 400, true);
 
-            // 4. Satuan & Harga Satuan
+            // Satuan & Harga Satuan
             Label lblSatuan = CreateLabel("Satuan AHS:", 20, 315);
             txtSatuan = CreateTextBox(20, 337, 190, true);
 
@@ -141,13 +141,13 @@ namespace RABProApp.Forms
             txtHargaSatuan = CreateTextBox(230, 337, 190, true);
             txtHargaSatuan.TextAlign = HorizontalAlignment.Right;
 
-            // 5. Volume
+            // Volume
             Label lblVol = CreateLabel("Jumlah Volume Pekerjaan:", 20, 380);
             txtVolume = CreateTextBox(20, 402, 190, false);
             txtVolume.Text = "1";
             txtVolume.TextAlign = HorizontalAlignment.Right;
 
-            // 6. Total Biaya
+            // Total Biaya
             Label lblTotal = CreateLabel("Total Biaya (Rp):", 230, 380);
             txtTotalBiaya = CreateTextBox(230, 402, 190, true);
             txtTotalBiaya.TextAlign = HorizontalAlignment.Right;
@@ -162,7 +162,7 @@ namespace RABProApp.Forms
                 BackColor = ColorBorder
             };
 
-            // 7. Tombol Simpan
+            // Tombol Simpan
             btnSimpan = new Button
             {
                 Text = "💾  Simpan ke RAB",
@@ -181,7 +181,7 @@ namespace RABProApp.Forms
             btnSimpan.MouseEnter += (s, e) => btnSimpan.BackColor = Color.FromArgb(99, 102, 241); // Indigo 500 on hover
             btnSimpan.MouseLeave += (s, e) => btnSimpan.BackColor = ColorPrimary;
 
-            // 8. Tombol Batal
+            // Tombol Batal
             btnBatal = new Button
             {
                 Text = "✕  Batal",
@@ -189,7 +189,7 @@ namespace RABProApp.Forms
                 Top = 480,
                 Width = 115,
                 Height = 40,
-                BackColor = Color.FromArgb(71, 85, 105), // Slate 600
+                BackColor = ColorBorder,
                 ForeColor = Color.White,
                 FlatStyle = FlatStyle.Flat,
                 Font = new Font("Segoe UI", 9, FontStyle.Bold),
@@ -198,7 +198,7 @@ namespace RABProApp.Forms
             };
             btnBatal.FlatAppearance.BorderSize = 0;
             btnBatal.MouseEnter += (s, e) => btnBatal.BackColor = Color.FromArgb(100, 116, 139);
-            btnBatal.MouseLeave += (s, e) => btnBatal.BackColor = Color.FromArgb(71, 85, 105);
+            btnBatal.MouseLeave += (s, e) => btnBatal.BackColor = ColorBorder;
 
             // Events
             cmbAHS.SelectedIndexChanged += CmbAHS_SelectedIndexChanged;
@@ -251,7 +251,7 @@ namespace RABProApp.Forms
 
         private TextBox CreateTextBox(int left, int top, int width, bool readOnly)
         {
-            var tb = new TextBox
+            return new TextBox
             {
                 Left = left,
                 Top = top,
@@ -263,12 +263,11 @@ namespace RABProApp.Forms
                 BorderStyle = BorderStyle.FixedSingle,
                 Font = new Font("Segoe UI", 9.5f, FontStyle.Regular)
             };
-            return tb;
         }
 
         private void PopulateDropdowns()
         {
-            // 1. Muat Dropdown Daftar AHS secara otomatis menyaring SEMUA data analisa AHS sesuai 'Provinsi' & 'Kabupaten/Kota' secara presisi
+            // Muat Dropdown Daftar AHS secara otomatis menyaring SEMUA data analisa AHS sesuai 'Provinsi' & 'Kabupaten/Kota' secara presisi
             if (_dtAHS != null && cmbAHS != null)
             {
                 // Filter otomatis semua baris Analisa AHS yang sesuai dengan Provinsi dan Kabupaten/Kota proyek aktif

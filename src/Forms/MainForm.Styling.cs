@@ -46,7 +46,7 @@ namespace RABProApp.Forms
             // with "..." instead of clipping it inside the 160 px width.
             value.Text = "0";
             value.Left = 15;
-            value.Top = 50; // Diturunkan sedikit
+            value.Top = 50;
             value.Width = 160;
             value.Height = 55; // Dipertinggi agar tidak terpotong
             value.Font = new Font("Segoe UI", 17F, FontStyle.Bold);

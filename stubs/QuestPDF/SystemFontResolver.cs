@@ -9,7 +9,6 @@ namespace QuestPDF.Elements;
 
 // Maps any font family to a TrueType file on the machine: the family itself when it is a known
 // one (e.g. Segoe UI on Windows), otherwise the first sans font found (Liberation or DejaVu on
-
 // Linux). It is installed on first use unless the program has set a font resolver of its own.
 internal sealed class SystemFontResolver : IFontResolver
 {
